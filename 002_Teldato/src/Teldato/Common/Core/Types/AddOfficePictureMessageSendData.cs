@@ -1,0 +1,33 @@
+using Newtonsoft.Json;
+
+namespace Teldato.Common.Core.Types
+{
+    public class AddOfficePictureMessageSendData
+    {
+        [JsonProperty(PropertyName = WhiteboardTag.PAGENUM)]
+        public string PageNum { set; get; }
+        [JsonProperty(PropertyName = WhiteboardTag.WHITEBOARDHEIGHT)]
+        public string ScreenHeight { set; get; }
+        [JsonProperty(PropertyName = WhiteboardTag.MSGTYPE)]
+        public string MsgType { set; get; }
+        [JsonProperty(PropertyName = WhiteboardTag.MSGMODE)]
+        public string MsgMode { set; get; }
+        [JsonProperty(PropertyName = WhiteboardTag.XMPP_USERNAME)]
+        public string XmppUserName { set; get; }
+        [JsonProperty(PropertyName = WhiteboardTag.WHITEBOARDWIDTH)]
+        public string ScreenWidth { set; get; }
+        /// <summary>
+        /// The C# name differs from the receive type's PptFileUrl, but both bind to the key
+        /// pptfileurl, so only the key matters on the wire.
+        /// </summary>
+        [JsonProperty(PropertyName = WhiteboardTag.UICMD_PPT_FILE_URI)]
+        public string PptFileRrl { set; get; }
+        /// <summary>
+        /// Parsed as int on receipt.
+        /// </summary>
+        [JsonProperty(PropertyName = WhiteboardTag.PPT_FILE_TOTAL_NUM)]
+        public string TotalNum { set; get; }
+        [JsonProperty(PropertyName = WhiteboardTag.PPT_FILE_SOURCE)]
+        public string Source { set; get; }
+    }
+}

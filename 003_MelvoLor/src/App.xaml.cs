@@ -1,0 +1,11 @@
+namespace MelvoLor
+{
+    using System.Windows;
+
+    /// <summary>
+    /// App.xaml 的交互逻辑
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelvoLor.RenbeVel
+{
+    public class MicroLessonPlayInfo
+    {
+        public string name;
+        public string video_url;
+    }
+}
