@@ -7,7 +7,7 @@ using Norvozo.Framework.Logger;
 
 namespace Teldato.Common
 {
-	internal class GlobalMethods
+	public class GlobalMethods
 	{
         private static DateTime _appStartTime;
 

@@ -5,7 +5,7 @@ namespace Norvozo.Framework.Logger
     /// <summary>
     /// Parts of a log line that an appender can include.
     /// </summary>
-    enum AppenderType
+    public enum AppenderType
     {
         /// <summary>
         /// 时间戳
@@ -38,7 +38,7 @@ namespace Norvozo.Framework.Logger
         StackTrace = 0x010
     }
 
-    interface IAppender
+    public interface IAppender
     {
         AppenderType AppenderType { get; set; }
         /// <summary>

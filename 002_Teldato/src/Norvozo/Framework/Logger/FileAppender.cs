@@ -24,7 +24,7 @@ namespace Norvozo.Framework.Logger
         }
         public LogType LogType
         {
-            get { return Logger.LogType.File; }
+            get { return LogType.File; }
         }
         public string DateTimeFormat
         {

@@ -6,7 +6,7 @@ namespace Norvozo.Framework.Logger
     /// Each level includes all bits of the level below, so a level admits a message when the
     /// message bits are inside it.
     /// </summary>
-    enum LogLevel
+    public enum LogLevel
     {
         /// <summary>
         /// 关闭
@@ -47,9 +47,9 @@ namespace Norvozo.Framework.Logger
     /// <summary>
     /// Raised with the logger and the formatted text each time a message is written.
     /// </summary>
-    delegate void LogMessageHanlder(ILog sender, string msg);
+    public delegate void LogMessageHanlder(ILog sender, string msg);
 
-    interface ILog
+    public interface ILog
     {
         /// <summary>
         /// Each level has a plain form and one carrying an exception; args fill the message format.

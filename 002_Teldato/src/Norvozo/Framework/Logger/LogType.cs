@@ -5,7 +5,7 @@ namespace Norvozo.Framework.Logger
     /// <summary>
     /// Where an appender writes its output.
     /// </summary>
-    enum LogType
+    public enum LogType
     {
         /// <summary>
         /// 文件日志记录器

@@ -354,7 +354,7 @@ namespace Teldato.Common.Controls
 				int newPageCount = pageIndex - Pages.Count + 1;
 				for (int i = 0; i < newPageCount; ++i)
 				{
-					CurrentPage.CreateNewPage(shouldLoadCleanSlide: false);
+					CurrentPage.CreateNewPage(insert: false);
 				}
 			}
 
@@ -949,12 +949,12 @@ namespace Teldato.Common.Controls
 
 		public void AddNewPage()
 		{
-			CurrentPage.AddNewPage(shouldLoadCleanSlide: true);
+			CurrentPage.AddNewPage(sendMessage: true);
 		}
 
 		public void LoadTeacherFile(TeacherFileInfo teacherFileInfo)
 		{
-			CurrentPage.LoadTeacherFile(teacherFileInfo, shouldLoadCleanSlide: true);
+			CurrentPage.LoadTeacherFile(teacherFileInfo, sendMessage: true);
 		}
 
 		public void TeacherLoadPicture(string picturePath, string strFileKey, bool shouldUpload)
