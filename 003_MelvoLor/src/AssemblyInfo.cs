@@ -20,8 +20,9 @@ using System.Windows.Markup;
 // 对 COM 组件不可见。如果需要从 COM 访问此程序集中的类型
 // 则将该类型上的 ComVisible 属性设置为 true。
 [assembly: ComVisible(false)]
+[assembly: InternalsVisibleTo("MelvoLor.Tests")]
 
-[assembly: NeutralResourceLanguage("zh-Hans")]
+[assembly: NeutralResourcesLanguage("zh-Hans")]
 
 [assembly: XmlnsDefinition("http://schemas.alverel.com/controls", "Hooray.Common.CustomizedControls")]
 [assembly: XmlnsDefinition("http://schemas.alverel.com/controls", "Hooray.Common.Controls")]

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using System.Windows;
-using HoorayClient.Toolkit;
 using System.IO;
 
 namespace MelvoLor.Helper

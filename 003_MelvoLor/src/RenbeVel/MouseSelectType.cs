@@ -1,4 +1,3 @@
-using MelvoLor.Util;
 using Newtonsoft.Json;
 using System;
 using System.Xml.Serialization;

@@ -3,7 +3,6 @@ using System.Text;
 using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json;
-using HoorayClient.AtWork.Listener;
 
 namespace MelvoLor.Core.Helpers
 {

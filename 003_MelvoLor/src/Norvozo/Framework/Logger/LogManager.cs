@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Teldato.Common.Core.Helpers;
 using Qiniu.IO.Resumable;
-using Teldato.Common.Core.Log;
 
 namespace Norvozo.Framework.Logger
 {
@@ -327,7 +326,7 @@ namespace Norvozo.Framework.Logger
                         File.Delete(_filePath);
                     }
                     // The server is sent the download URL (prefix + key), with IsFile "1".
-                    RenbeVel.NewLogExceptionRequestInfo _newIogExceptionRequest = new RenbeVel.NewLogExceptionRequestInfo()
+                    MelvoLor.RenbeVel.NewLogExceptionRequestInfo _newIogExceptionRequest = new MelvoLor.RenbeVel.NewLogExceptionRequestInfo()
                     {
                         LogDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                         Messages = url,
