@@ -1,4 +1,3 @@
-using HoorayClient.view;
 using System;
 using System.Linq;
 using WelmeLia;
