@@ -3000,52 +3000,52 @@ namespace MelvoLor
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络异常";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络异常";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络异常.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络异常.png"));
                             }
                             else if (quality == 1)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络流畅";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络流畅";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络流畅.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络流畅.png"));
 
                             }
                             else if (quality == 2)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络流畅";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络流畅";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络流畅.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络流畅.png"));
 
                             }
                             else if (quality == 3)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络良好";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络良好";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
                             }
                             else if (quality == 4)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络良好";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络良好";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
                             }
                             else if (quality == 5)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络不畅";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络不畅";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
                             }
                             else if (quality == 6)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络不畅";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络不畅";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
 
                             }
                             else if (quality == 7)
                             {
                                 CurrentPage.NetworkQualityPanel.ToolTip = "网络非常不流畅";
                                 CurrentPage.NetworkQualityTextBlock.Text = "网络非常不流畅";
-                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
+                                CurrentPage.NetworkQualityImage.Source = new BitmapImage(new Uri("pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
                             }
                         }));
                     }

@@ -2202,49 +2202,49 @@ namespace MelvoLor
                         {
                             NetworkQualityPanel.ToolTip = "网络异常";
                             NetworkQualityTextBlock.Text = "网络异常";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络异常.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络异常.png"));
                         }
                         else if (quality == 1)
                         {
                             NetworkQualityPanel.ToolTip = "网络流畅";
                             NetworkQualityTextBlock.Text = "网络流畅";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络流畅.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络流畅.png"));
                         }
                         else if (quality == 2)
                         {
                             NetworkQualityPanel.ToolTip = "网络流畅";
                             NetworkQualityTextBlock.Text = "网络流畅";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络流畅.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络流畅.png"));
                         }
                         else if (quality == 3)
                         {
                             NetworkQualityPanel.ToolTip = "网络良好";
                             NetworkQualityTextBlock.Text = "网络良好";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
                         }
                         else if (quality == 4)
                         {
                             NetworkQualityPanel.ToolTip = "网络良好";
                             NetworkQualityTextBlock.Text = "网络良好";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络卡顿.png"));
                         }
                         else if (quality == 5)
                         {
                             NetworkQualityPanel.ToolTip = "网络不畅";
                             NetworkQualityTextBlock.Text = "网络不畅";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
                         }
                         else if (quality == 6)
                         {
                             NetworkQualityPanel.ToolTip = "网络不畅";
                             NetworkQualityTextBlock.Text = "网络不畅";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
                         }
                         else if (quality == 7)
                         {
                             NetworkQualityPanel.ToolTip = "网络非常不流畅";
                             NetworkQualityTextBlock.Text = "网络非常不流畅";
-                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/ZenneLia;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
+                            NetworkQualityImage.Source = new BitmapImage(new Uri(@"pack://application:,,,/HoorayClient;component/Images/AnswerBoard/工具栏/网络特别不流畅.png"));
                         }
                     }));
                     break;
