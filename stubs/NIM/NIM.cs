@@ -124,6 +124,14 @@ namespace NIM
         public static void RegDisconnectedCb(Action cb)
         {
         }
+
+        /// <summary>
+        /// A process has one client, and another login in it replaces the account rather than
+        /// kicking it out, so the callback is never called.
+        /// </summary>
+        public static void RegKickoutCb(Action<NIMKickoutResult> cb)
+        {
+        }
     }
 
     /// <summary>
