@@ -30,7 +30,7 @@ namespace MelvoLor
             TeldatoMessageBox box = new TeldatoMessageBox();
             // Owned by this dialog, so it stays above it.
             box.Owner = this;
-            box.ShowDialog("申请认证成功，请等待启明课堂工作人员与您联系，谢谢您的支持！", RenbeVel.TeldatoMessageBoxType.OK);
+            box.ShowDialog("申请认证成功，请等待启明课堂工作人员与您联系，谢谢您的支持！", RenbeVel.HoorayMessageBoxType.OK);
         }
 
         private void GridTitle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -315,6 +315,10 @@ namespace MelvoLor.View
                             this.Hide();
                             hoorayClient.ShowDialog();
                         }
+                        else
+                        {
+                            GlobalMethods.ShowDialog("登录失败，请检查用户名和密码！");
+                        }
                     }
                 }
             }
@@ -417,6 +421,15 @@ namespace MelvoLor.View
         }
 
         #endregion
+
+        private void LoginButton_Click(object sender, RoutedEventArgs e)
+        {
+            LoginViewModel loginViewModel = LoginViewModel.Instance;
+            if (loginViewModel != null)
+            {
+                loginViewModel.Login();
+            }
+        }
 
         #region 关闭按钮
 
