@@ -5171,7 +5171,14 @@ namespace MelvoLor
                     "version/" + GlobalMethods.GetCurrentApplicationVesionString()
                 };
 
-                _userAgentString = string.Join(@";", list);
+                // A header holds ASCII only (.NET refuses the request otherwise), and the OS part
+                // ends in "64位", so the bytes of other characters go percent-encoded.
+                var userAgent = new StringBuilder();
+                foreach (byte b in Encoding.UTF8.GetBytes(string.Join(@";", list)))
+                {
+                    userAgent.Append(b < 0x80 ? ((char)b).ToString() : "%" + b.ToString("X2"));
+                }
+                _userAgentString = userAgent.ToString();
             }
             return _userAgentString;
         }

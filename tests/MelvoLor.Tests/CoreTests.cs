@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using MelvoLor.RenbeVel;
+using Xunit;
+
+namespace MelvoLor.Tests
+{
+    [Collection(ServerCollection.Name)]
+    public class CoreTests
+    {
+        private readonly ServerFixture _fixture;
+
+        public CoreTests(ServerFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static LoginResult Login(string username, string password)
+        {
+            return RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
+            {
+                GrantType = "password",
+                Username = username,
+                Password = password,
+                AllowTeacherToLogin = "1",
+                AllowStudentToLogin = "1"
+            });
+        }
+
+        [Fact]
+        public void Login_WithTheRightPassword_IsOkAndHoldsTheUsersDetail()
+        {
+            Assert.Equal(LoginResult.Ok, Login("teacher", "teacher123"));
+
+            UserDetailInfo detail = UserManager.Instance.CurrentUserDetailInfo;
+            Assert.Equal("teacher", detail.Username);
+            Assert.Equal("2", detail.GroupId);
+        }
+
+        [Fact]
+        public void Login_WithAWrongPassword_Fails()
+        {
+            Assert.Equal(LoginResult.Failed, Login("student", "wrong"));
+        }
+
+        [Fact]
+        public void VersionDetection_ReadsTheServersVersion()
+        {
+            Assert.Equal("2.0.2.0", RenbeVelExchange.Instance.VersionDetection().VersionName);
+        }
+
+        [Fact]
+        public void LogExcptionToNewServer_ReachesTheServersReports()
+        {
+            string marker = Guid.NewGuid().ToString();
+
+            RenbeVelExchange.Instance.LogExcptionToNewServer(new NewLogExceptionRequestInfo { Messages = marker });
+
+            Assert.Contains(_fixture.Server.Reports, report => (string)report["additional_info"] == marker);
+        }
+    }
+}
