@@ -163,7 +163,7 @@ namespace RobotTest
         {
             try
             {
-                string url = "http://robots.example/oauth/random";
+                string url = ServerRequestAndResponseConfigs.Setting("RobotsURL", ServerRequestAndResponseConfigs.ServerRoot + "oauth/random");
                 HttpWebRequest httpWebRequest = RenbeVelExchange.Instance.CreateHttpWebRequest(ServerRequestAndResponseConfigs.HttpGetMethodName, url, null);
                 HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 string dstResult = RenbeVelExchange.Instance.DealWithHttpResponse(httpWebResponse);

@@ -68,7 +68,7 @@ namespace RobotTest
                 string str = QuoteArgument(userid) + " " + QuoteArgument(token);
 
                 //找到程序位置
-                string progPath = GlobalMethods.GetBinPath() + "\\RobotUnit.exe";
+                string progPath = System.IO.Path.Combine(GlobalMethods.GetBinPath(), "RobotUnit.exe");
                 ProcessStartInfo startInfo = new ProcessStartInfo(progPath, str);
                 //开启一个进程
                 Process currentProc = Process.Start(startInfo);
