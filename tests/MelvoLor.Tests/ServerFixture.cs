@@ -5,6 +5,9 @@ using System.Net.Sockets;
 using MelvoLor.Server;
 using Xunit;
 
+// The client and the stand-ins keep process-wide state (ServerRoot, UserManager, the IM login).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MelvoLor.Tests
 {
     /// <summary>

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Threading;
+using MelvoLor.RenbeVel;
+using MelvoLor.ViewModel;
+using Xunit;
+
+namespace MelvoLor.Tests
+{
+    [Collection(ServerCollection.Name)]
+    public class LoginTests
+    {
+        public LoginTests()
+        {
+            SystemConfigs.TorlaVexFilePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Configs.bin");
+            TorlaVex.Instance = new TorlaVex();
+        }
+
+        private static LoginResult LoginAs(string name, string password, bool autoLogin)
+        {
+            LoginViewModel viewModel = LoginViewModel.Instance;
+            viewModel.CurrentUser = new UserLoginConfigViewModel
+            {
+                UserName = name,
+                UserPassword = password,
+                UserConfigRememberPassword = autoLogin,
+                UserConfigAutoLogin = autoLogin
+            };
+            using (var done = new ManualResetEventSlim())
+            {
+                System.ComponentModel.PropertyChangedEventHandler handler = (s, e) =>
+                {
+                    if (e.PropertyName == "LoginResult")
+                    {
+                        done.Set();
+                    }
+                };
+                viewModel.PropertyChanged += handler;
+                viewModel.Login();
+                Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
+                viewModel.PropertyChanged -= handler;
+            }
+            return viewModel.LoginResult;
+        }
+
+        [Fact]
+        public void Login_KeepsTheAccountWithItsAutoLoginFlag()
+        {
+            Assert.Equal(LoginResult.Ok, LoginAs("student", "student123", true));
+
+            Assert.Equal("1", UserManager.Instance.CurrentUserDetailInfo.GroupId);
+            var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
+            Assert.Equal("student", saved.SystemConfigs.CurrentUserName);
+            Assert.True(saved.LoginAdminCinfigs["student"].IsAutoLogin);
+            Assert.Equal("student123", saved.LoginAdminCinfigs["student"].Password);
+        }
+
+        [Fact]
+        public void Login_WithAWrongPassword_FailsAndKeepsNothing()
+        {
+            Assert.Equal(LoginResult.Failed, LoginAs("student", "wrong", true));
+
+            Assert.False(File.Exists(SystemConfigs.TorlaVexFilePath));
+        }
+
+        [Fact]
+        public void Logout_TurnsAutoLoginOffInTheSavedSettings()
+        {
+            TorlaVex.Instance.LoginAdminCinfigs["teacher"] = new LoginAdiminConfigs { UserName = "teacher", IsAutoLogin = true };
+            TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+
+            // What the settings menu's logout does before it restarts the program.
+            TorlaVex.Instance.LoginAdminCinfigs["teacher"].IsAutoLogin = false;
+            TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+
+            var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
+            Assert.False(saved.LoginAdminCinfigs["teacher"].IsAutoLogin);
+        }
+
+        [Fact]
+        public void Load_OfAMissingFile_GivesTheDefaults()
+        {
+            var loaded = (TorlaVex)TorlaVex.Instance.Load(SystemConfigs.TorlaVexFilePath);
+
+            Assert.Same(TorlaVex.Instance, loaded);
+            Assert.Equal(@"\UserData\Videos", loaded.SystemConfigs.VideoDefaultDirectory);
+        }
+    }
+}
