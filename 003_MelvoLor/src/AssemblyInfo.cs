@@ -23,6 +23,7 @@ using System.Windows.Markup;
 [assembly: InternalsVisibleTo("MelvoLor.Tests")]
 
 [assembly: NeutralResourcesLanguage("zh-Hans")]
+[assembly: System.Windows.ThemeInfo(System.Windows.ResourceDictionaryLocation.None, System.Windows.ResourceDictionaryLocation.SourceAssembly)]
 
 [assembly: XmlnsDefinition("http://schemas.alverel.com/controls", "Hooray.Common.CustomizedControls")]
 [assembly: XmlnsDefinition("http://schemas.alverel.com/controls", "Hooray.Common.Controls")]

@@ -117,5 +117,12 @@ namespace Teldato.Common.Enums
         /// </summary>
         StudentPicture = 0x30000000,
 
+        // The toolbox's names for the tools above.
+        SketchSelect = Pen,
+        EraserSelect = Cleaner,
+        PicSelect = Picture,
+        PPtSelect = Office,
+        StudentImageSelect = StudentPicture,
+
     }
 }
