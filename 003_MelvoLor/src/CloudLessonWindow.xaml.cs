@@ -277,7 +277,7 @@ namespace MelvoLor
                 else
                 {
                     Uri Url = new Uri(imageOperationData.ImageHttpUri);
-                    System.Drawing.Image imgMap = Helper.ImageExtensions.GetImageFromNet(Url, null, null);
+                    System.Drawing.Image imgMap = Teldato.Common.ImageExtensions.GetImageFromNet(Url, null, null);
                     CloudLessonWhiteBoard.SaveBitmap(imgMap);
                 }
             }
@@ -1259,9 +1259,9 @@ namespace MelvoLor
                     {
                         _isSyncIndexAlready = false;
                     }
-                    if (!ZenneLiaViewModel.Instance.StudentInfos.ContainsKey(notification.InnerData.OperatorNick))
+                    if (!HoorayClientViewModel.Instance.StudentInfos.ContainsKey(notification.InnerData.OperatorNick))
                     {
-                        ZenneLiaViewModel.Instance.UpdateStudentInfos(VipLessonDetail.GetScheduleId());
+                        HoorayClientViewModel.Instance.UpdateStudentInfos(VipLessonDetail.GetScheduleId());
                     }
                     lock (_syncObject)
                     {
@@ -1691,7 +1691,7 @@ namespace MelvoLor
                 _vipLessonMemberWindow.Show();
             }
 
-            if (ZenneLiaViewModel.Instance.CurrentUserDetailInfo.GroupId == ((int)WhiteBoardUserType.LittleTeacher).ToString())
+            if (HoorayClientViewModel.Instance.CurrentUserDetailInfo.GroupId == ((int)WhiteBoardUserType.LittleTeacher).ToString())
             {
                 GlobalMethods.LogInfo("教师端初始化名单窗口并显示");
                 _showGroupMemberWindow = new CommonGroupMemberWindow(CloudLessonWhiteBoard, VipLessonDetail);
@@ -2193,7 +2193,7 @@ namespace MelvoLor
                     short quality = Marshal.ReadInt16(wParam);
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(() =>
                     {
-                        ZenneLiaViewModel.Instance.NetworkQuality = quality;
+                        HoorayClientViewModel.Instance.NetworkQuality = quality;
                         if (CloudLessonWhiteBoard.CurrentPage == null)
                         {
                             return;

@@ -4,13 +4,10 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Hooray.Account;
 using Teldato.Common;
 using Teldato.Common.Controls;
 using Teldato.Common.Core;
 using Teldato.Common.Enums;
-using Hooray.Lesson;
-using Hooray.Teacher;
 using NIMChatRoom;
 
 namespace MelvoLor.Controls.WhiteBoard
