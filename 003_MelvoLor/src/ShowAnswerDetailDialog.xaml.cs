@@ -106,7 +106,7 @@ namespace MelvoLor
                 {
                     QuestionImageUriString = LocalAnswerInfo.AttachInfo[0].ImgUrl;
                      
-                    QuestionImage.Source = RenbeVelExchange.Instance.GetImage( QuestionImageUriString, 600, 600).Source;
+                    QuestionImage.Source = RenbeVelExchange.Instance.GetImage( QuestionImageUriString, 600, 600, Stretch.Uniform).Source;
                 }
                 if (!string.IsNullOrEmpty(LocalAnswerInfo.AttachInfo[0].VoiceURL))
                 {

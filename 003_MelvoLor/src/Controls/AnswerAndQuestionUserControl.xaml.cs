@@ -14,7 +14,7 @@ namespace MelvoLor.Controls
     /// <summary>
     /// AnswerAndQuestionUserControl.xaml 的交互逻辑
     /// </summary>
-    public partial class AnswerAndQuestionUserControl
+    public partial class AnswerAndQuestionUserControl : UserControl
     {
         public AnswerAndQuestionUserControl()
         {

@@ -1,4 +1,3 @@
-using MelvoLor.Commands;
 using System;
 using System.Windows;
 using System.Windows.Controls;
