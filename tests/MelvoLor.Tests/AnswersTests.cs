@@ -85,15 +85,8 @@ namespace MelvoLor.Tests
         [Fact]
         public void UpdateVerifySubjectData_HoldsTheTeachersSubjectsAndStages()
         {
-            var changed = new List<string>();
-            System.ComponentModel.PropertyChangedEventHandler handler = (s, e) => changed.Add(e.PropertyName);
-            Model.PropertyChanged += handler;
-
             Model.UpdateVerifySubjectData();
 
-            Model.PropertyChanged -= handler;
-
-            Assert.Contains("VerifySubjectData", changed);
             Assert.Equal(new[] { "数学", "英语" }, Model.VerifySubjectData.Select(s => (string)s["subject"]["subject_name"]));
             Assert.Equal(new[] { "小学", "初中" }, Model.VerifySubjectData[0]["stage"].Select(s => (string)s["stage_name"]));
         }

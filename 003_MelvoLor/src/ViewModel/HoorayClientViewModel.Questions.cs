@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Threading;
 using MelvoLor.Controls;
 using MelvoLor.RenbeVel;
 using Newtonsoft.Json.Linq;
@@ -122,9 +123,23 @@ namespace MelvoLor.ViewModel
             Subjects = RenbeVelExchange.Instance.GetSubjects();
         }
 
+        /// <summary>
+        /// The 答疑 tab calls this before its InitializeComponent and fills its subject list when
+        /// the change arrives; so on a thread with a SynchronizationContext (the UI thread) the
+        /// new data is in place at once and the change is announced after the caller returns.
+        /// </summary>
         public void UpdateVerifySubjectData()
         {
-            VerifySubjectData = RenbeVelExchange.Instance.GetVerifySubjects();
+            _verifySubjectData = RenbeVelExchange.Instance.GetVerifySubjects();
+            SynchronizationContext context = SynchronizationContext.Current;
+            if (context != null)
+            {
+                context.Post(state => RaisePropertyChanged("VerifySubjectData"), null);
+            }
+            else
+            {
+                RaisePropertyChanged("VerifySubjectData");
+            }
         }
 
         public void UpdateTopTeacherSubject()
