@@ -56,6 +56,16 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
+        public void Login_OfATeacher_ReadsTheVerifiedSubjectsTheLoginWindowChecks()
+        {
+            Assert.Equal(LoginResult.Ok, LoginAs("teacher", "teacher123", false));
+
+            Assert.NotEmpty(HoorayClientViewModel.Instance.VerifySubjectData);
+            var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
+            Assert.Null(saved.LoginAdminCinfigs["teacher"].Password);
+        }
+
+        [Fact]
         public void Login_WithAWrongPassword_FailsAndKeepsNothing()
         {
             Assert.Equal(LoginResult.Failed, LoginAs("student", "wrong", true));

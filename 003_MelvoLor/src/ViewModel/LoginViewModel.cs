@@ -145,6 +145,12 @@ namespace MelvoLor.ViewModel
             {
                 return result;
             }
+            // The login window sends a teacher without verified subjects to the authentication
+            // dialog, so a teacher's subjects are read before the result is set.
+            if (UserManager.Instance.CurrentUserDetailInfo != null && UserManager.Instance.CurrentUserDetailInfo.GroupId == "2")
+            {
+                HoorayClientViewModel.Instance.UpdateVerifySubjectData();
+            }
             LoginToIm(user.UserName, UserManager.Instance.CurrentLoginUser.AccessToken);
             SaveUser(user);
             return result;
