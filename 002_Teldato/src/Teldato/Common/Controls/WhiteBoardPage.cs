@@ -479,7 +479,7 @@ namespace Teldato.Common.Controls
             {
                 // The public URL is built from the file key before the upload has finished. It is
                 // used only when the picture is meant to be uploaded.
-                _imageGrid.ImageHttpUrl = "http://ask.example/" + strFileKey;
+                _imageGrid.ImageHttpUrl = PrefixAskURL + strFileKey;
             }
             else
             {
