@@ -81,7 +81,7 @@ namespace MelvoLor.Server
         /// <summary>The signed-in teacher's documents, TeacherFilePageSize a page ("page", default 1).</summary>
         private Reply TeacherFiles(Call call)
         {
-            UserRecord user = TeacherOf(call);
+            UserRecord user = LessonTeacherOf(call);
             List<JObject> files = _teacherFiles.Where(f => (string)f["user_id"] == user.Id).ToList();
             int page;
             if (!int.TryParse(call.Request.QueryString["page"] ?? "1", out page) || page < 1)
@@ -108,7 +108,7 @@ namespace MelvoLor.Server
         /// <summary>One of the teacher's own documents by "id", as TeacherFileDetails.</summary>
         private Reply TeacherFile(Call call)
         {
-            UserRecord user = TeacherOf(call);
+            UserRecord user = LessonTeacherOf(call);
             JObject file = _teacherFiles.FirstOrDefault(f => (string)f["id"] == call.Request.QueryString["id"]
                                                              && (string)f["user_id"] == user.Id);
             if (file == null)
@@ -148,7 +148,7 @@ namespace MelvoLor.Server
 
         private Reply TeacherStart(Call call)
         {
-            TeacherOf(call);
+            LessonTeacherOf(call);
             JObject body = call.BodyObject();
             if (string.IsNullOrEmpty((string)body["id"]) || string.IsNullOrEmpty((string)body["classroom_id"]))
             {
@@ -160,7 +160,7 @@ namespace MelvoLor.Server
 
         private Reply StudentStart(Call call)
         {
-            UserRecord user = StudentOf(call);
+            UserRecord user = LessonStudentOf(call);
             string scheduleId = ScheduleIdOf(call);
             HashSet<string> students;
             if (!_studentsInClass.TryGetValue(scheduleId, out students))
@@ -175,7 +175,7 @@ namespace MelvoLor.Server
         /// <summary>A heartbeat counts only from a student who entered that lesson.</summary>
         private Reply StudentBeat(Call call)
         {
-            UserRecord user = StudentOf(call);
+            UserRecord user = LessonStudentOf(call);
             string scheduleId = ScheduleIdOf(call);
             HashSet<string> students;
             if (!_studentsInClass.TryGetValue(scheduleId, out students) || !students.Contains(user.Username))
@@ -189,7 +189,7 @@ namespace MelvoLor.Server
             return Ok();
         }
 
-        private UserRecord TeacherOf(Call call)
+        private UserRecord LessonTeacherOf(Call call)
         {
             UserRecord user = UserOf(call);
             if (!user.IsTeacher)
@@ -199,7 +199,7 @@ namespace MelvoLor.Server
             return user;
         }
 
-        private UserRecord StudentOf(Call call)
+        private UserRecord LessonStudentOf(Call call)
         {
             UserRecord user = UserOf(call);
             if (user.IsTeacher)
