@@ -199,7 +199,7 @@ namespace MelvoLor.Tests
                     // The last message carries a long stroke: 60 points.
                     for (int point = 0; point < (index == 3 ? 60 : 1); point++)
                     {
-                        data.XmppData.Add(new MouseSendMessageData { MouseX = point.ToString(), MouseY = "10", XmppUserName = "teacher", MsgType = "2" });
+                        data.XmppData.Add(new MouseSendMessageData { MsgMode = "paintmode", MsgType = "2", MouseX = point.ToString(), MouseY = "10", XmppUserName = "teacher" });
                     }
                     JObject message = JObject.FromObject(data);
                     message.Add("teaindex", index.ToString());
