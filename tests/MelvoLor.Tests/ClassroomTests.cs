@@ -224,6 +224,42 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
+        public void ALateJoiner_TriggersTheTeachersSyncIndex_WhichCarriesTheNextIndexes()
+        {
+            const long room = 6151;
+            Enter("teacher", room);
+            var entries = new BlockingCollection<string>();
+            ChatRoomApi.ReceiveNotificationDelegate watch = (roomId, notification) =>
+            {
+                if (roomId == room && notification.Type == NIMChatRoomNotificationType.kNIMChatRoomNotificationIdMemberIn)
+                {
+                    entries.Add(notification.InnerData.OperatorNick);
+                }
+            };
+            ChatRoomApi.ReceiveNotificationHandler += watch;
+            Enter("student", room);
+            string joiner;
+            Assert.True(entries.TryTake(out joiner, 5000));
+            ChatRoomApi.ReceiveNotificationHandler -= watch;
+            // Another member than the teacher himself: SendSyncIndexMessage, to the lesson's room.
+            Assert.Equal("student", joiner);
+
+            Listen(new[] { room }, inbox =>
+            {
+                ClientAPI.Login("app", "teacher", "teacher-token", null);
+                Send(room, JObject.FromObject(new SynchronizationMessageData { TeacherIndex = "5", StudentIndex = "3", MsgType = "syncIndex" }));
+
+                JObject sync = Receive(inbox);
+                Assert.Equal("syncIndex", (string)sync.SelectToken("msgtype"));
+                Assert.Equal(5, long.Parse(sync["teaindex"].ToString()));
+                Assert.Equal(3, long.Parse(sync["stuindex"].ToString()));
+            });
+
+            Leave("teacher", room);
+            Leave("student", room);
+        }
+
+        [Fact]
         public void RaiseHandGrantAndRevoke_MoveTheStudentThroughTheTeachersListsAndReachTheStudent()
         {
             const long room = 6201;
