@@ -18,6 +18,9 @@ namespace MelvoLor
         public MicroLessonInfoEditDialog(string videoFileFullPath)
         {
             InitializeComponent();
+            // 年级和科目列表 (the subjects follow the chosen grade through the XAML binding)
+            MicroLessonsManager.Instance.GetMicroLessonGrades();
+            ComboBoxMicroLessonGrades.ItemsSource = MicroLessonsManager.Instance.MicroLessonGrades;
             _videoFileFullPath = videoFileFullPath;
         }
 

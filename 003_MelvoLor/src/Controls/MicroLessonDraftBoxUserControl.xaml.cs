@@ -1,7 +1,6 @@
 using Teldato.Common.Controls;
 using MelvoLor.Controls;
 using MelvoLor.ViewModel;
-using MelvoLor.Views;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -169,7 +168,7 @@ namespace MelvoLor.Controls
                 {
                     return;
                 }
-                TeldatoMediaPlayer.Instance.Play(selectItem.FullName);
+                HoorayMediaPlayer.Instance.Play(selectItem.FullName);
             }
             catch (Exception ex)
             {
@@ -244,8 +243,8 @@ namespace MelvoLor.Controls
                     var fileInfo = imageButton.DataContext as FileInfo;
                     if (fileInfo != null)
                     {
-                        TeldatoDialogResult teldatoDialogResult = GlobalMethods.ShowDialog("确定删除该文件吗？", TeldatoMessageBoxType.OK_CANCEL);
-                        if (teldatoDialogResult == TeldatoDialogResult.OK)
+                        HoorayDialogResult teldatoDialogResult = GlobalMethods.ShowDialog("确定删除该文件吗？", HoorayMessageBoxType.OK_CANCEL);
+                        if (teldatoDialogResult == HoorayDialogResult.OK)
                         {
                             if (File.Exists(fileInfo.FullName))
                             {

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using MelvoLor.RenbeVel;
 using MelvoLor.ViewModel;
-using MelvoLor.Views;
 using System.Windows;
 
 namespace MelvoLor.Controls
@@ -23,7 +22,7 @@ namespace MelvoLor.Controls
 
             // Only the first instance loads page 0 with 10 items; later instances reuse the shared
             // view model's list.
-            if (!ZenneLiaViewModel.Instance.IsMyPublishedMicroLessonsListUpdateComplete) // 第一次加载时更新第一页数据
+            if (!HoorayClientViewModel.Instance.IsMyPublishedMicroLessonsListUpdateComplete) // 第一次加载时更新第一页数据
             {
                 UpdateMyPublishedMicroLessonsList(10, 0);
             }
@@ -31,7 +30,7 @@ namespace MelvoLor.Controls
 
         public void UpdateMyPublishedMicroLessonsList(int pageSize = 10, int page = 0)
         {
-            ZenneLiaViewModel.Instance.UpdateMyPublishedMicroLessonsList(pageSize, page);
+            HoorayClientViewModel.Instance.UpdateMyPublishedMicroLessonsList(pageSize, page);
         }
 
         /// <summary>
@@ -172,7 +171,7 @@ namespace MelvoLor.Controls
             var microLessonsInfo = this.MicroLessonListBox.SelectedItem as MicroLessonsInfo;
             if (microLessonsInfo != null)
             {
-                TeldatoMediaPlayer.Instance.Play(microLessonsInfo.VideoUrl);
+                HoorayMediaPlayer.Instance.Play(microLessonsInfo.VideoUrl);
             }
         }
     }

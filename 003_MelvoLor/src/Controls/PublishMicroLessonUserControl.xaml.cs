@@ -15,6 +15,9 @@ namespace MelvoLor.Controls
         public PublishMicroLessonUserControl()
         {
             InitializeComponent();
+            // 年级和科目列表 (the subjects follow the chosen grade through the XAML binding)
+            MicroLessonsManager.Instance.GetMicroLessonGrades();
+            ComboBoxMicroLessonGrades.ItemsSource = MicroLessonsManager.Instance.MicroLessonGrades;
         }
 
         private void ImageButtonBrowse_OnClick(object sender, RoutedEventArgs e)
