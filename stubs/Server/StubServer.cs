@@ -40,6 +40,7 @@ namespace MelvoLor.Server
             StorageFolder = Path.GetFullPath(storageFolder);
             AddCoreRoutes();
             AddQuestionRoutes();
+            AddMicroLessonRoutes();
         }
 
         public string StorageFolder { get; }
