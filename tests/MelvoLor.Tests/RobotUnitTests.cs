@@ -40,7 +40,8 @@ namespace MelvoLor.Tests
         {
             string folder = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllText(Path.Combine(folder, "room.txt"), "3001");
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardOutput = true };
+            // Standard input stays open: the program waits on it while it retries.
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardInput = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "RobotUnit.dll"));
             start.ArgumentList.Add("robot_b");
             start.ArgumentList.Add("");
