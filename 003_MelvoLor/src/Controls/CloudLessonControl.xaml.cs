@@ -231,6 +231,27 @@ namespace MelvoLor.Controls
         }
 
         /// <summary>
+        /// The cloud course of the lesson chosen in the list is the one AddLesson_OnClick adds a
+        /// lesson to; a VIP lesson (course "0") or no choice leaves the add button disabled.
+        /// </summary>
+        private void CloudClassSettingControl_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var lesson = e.AddedItems.Count > 0 ? e.AddedItems[0] as LessonDetailInfoWrapper : null;
+            _cloudClassInfo = lesson == null || lesson.CourseId == "0"
+                ? null
+                : new CloudClassInfo
+                {
+                    Id = lesson.CourseId,
+                    Price = lesson.Price.ToString(),
+                    StageGid = lesson.StageGid,
+                    StageName = lesson.ShowStageName,
+                    SubjectGid = lesson.SubjectGid,
+                    SubjectName = lesson.ShowSubjectName
+                };
+            AddLessonButton.IsEnabled = _cloudClassInfo != null;
+        }
+
+        /// <summary>
         /// 初始化
         /// </summary>
         private void Init()

@@ -84,7 +84,7 @@ namespace MelvoLor.Controls
 
             // The list reloads for the slot's day, formatted year-month-day, whatever the delete
             // call returned.
-            ZenneLiaViewModel.Instance.UpdateVipLessonList(parentContext.Date.ToString("yyyy-MM-dd"));
+            HoorayClientViewModel.Instance.UpdateVipLessonList(parentContext.Date.ToString("yyyy-MM-dd"));
         }
     }
 }

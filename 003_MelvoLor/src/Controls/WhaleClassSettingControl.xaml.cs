@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using MelvoLor.Models;
 using MelvoLor.Global;
-using MelvoLor.Util;
 
 namespace MelvoLor.Controls
 {

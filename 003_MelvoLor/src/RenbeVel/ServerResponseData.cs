@@ -236,6 +236,11 @@ namespace MelvoLor.RenbeVel
     /// </summary>
     public class VIPLessonDetailInfo : CloudLessonDetailSchedule
     {
+        /// <summary>
+        /// The name of the cloud course the lesson belongs to; "name" is the lesson's own.
+        /// </summary>
+        [JsonProperty(PropertyName = "course_name")]
+        public string CourseName { set; get; }
         [JsonProperty(PropertyName = "desc")]
         public string Desc { set; get; }
         [JsonProperty(PropertyName = "judged_num")]
