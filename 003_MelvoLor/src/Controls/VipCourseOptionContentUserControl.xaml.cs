@@ -9,8 +9,6 @@ using MelvoLor.Controls.UserControls.CloudLessonSettingPage;
 using MelvoLor.RenbeVel;
 using MelvoLor.View;
 using MelvoLor.ViewModel;
-using NimChatRoom;
-using NimChatRoom.CBase;
 using System.IO;
 using System.Net;
 
