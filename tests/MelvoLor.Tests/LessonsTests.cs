@@ -360,13 +360,13 @@ namespace MelvoLor.Tests
         }
 
         [Theory]
-        [InlineData(0, "08:00", CourseOrderState.UnorderingTimeWaiting)]
-        [InlineData(0, "09:00", CourseOrderState.UnorderingTimeNow)]
-        [InlineData(0, "09:45", CourseOrderState.UnorderedTimeout)]
-        [InlineData(1, "08:59", CourseOrderState.OrderedTimeWaiting)]
-        [InlineData(1, "09:44", CourseOrderState.OrderedTimeNow)]
-        [InlineData(1, "10:00", CourseOrderState.OrderedTimeOut)]
-        public void Wrapper_OrderState_FromBookingsAndTheServersNow(int num, string now, CourseOrderState expected)
+        [InlineData(0, "08:00", "UnorderingTimeWaiting")]
+        [InlineData(0, "09:00", "UnorderingTimeNow")]
+        [InlineData(0, "09:45", "UnorderedTimeout")]
+        [InlineData(1, "08:59", "OrderedTimeWaiting")]
+        [InlineData(1, "09:44", "OrderedTimeNow")]
+        [InlineData(1, "10:00", "OrderedTimeOut")]
+        public void Wrapper_OrderState_FromBookingsAndTheServersNow(int num, string now, string expected)
         {
             var info = new VIPLessonDetailInfo
             {
@@ -377,7 +377,7 @@ namespace MelvoLor.Tests
                 Now = new DateTime(2026, 3, 2) + TimeSpan.Parse(now)
             };
 
-            Assert.Equal(expected, new LessonDetailInfoWrapper(info).CourseOrderState);
+            Assert.Equal(expected, new LessonDetailInfoWrapper(info).CourseOrderState.ToString());
         }
     }
 }
