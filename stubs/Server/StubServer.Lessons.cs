@@ -84,7 +84,7 @@ namespace MelvoLor.Server
             Map("POST", "teachers/top", TopTeacher);
         }
 
-        private UserRecord TeacherOf(Call call)
+        private UserRecord LessonTeacherOf(Call call)
         {
             UserRecord user = UserOf(call);
             if (!user.IsTeacher)
@@ -149,7 +149,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply SetLesson(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             JObject body = call.BodyObject();
             LessonRecord lesson;
             if ((string)body["id"] != null)
@@ -212,7 +212,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply DeleteLessons(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             JObject body = call.BodyObject();
             List<LessonRecord> lessons = (string)body["id"] != null
                 ? _lessons.Where(l => l.Id == (string)body["id"]).ToList()
@@ -232,7 +232,7 @@ namespace MelvoLor.Server
 
         private Reply DeleteCourse(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             string id = (string)call.BodyObject()["id"];
             CourseRecord course = _courses.FirstOrDefault(c => c.Id == id && c.TeacherId == teacher.Id);
             if (course == null)
@@ -283,7 +283,7 @@ namespace MelvoLor.Server
         /// <summary>Opens a 45-minute VIP slot at each of the comma-separated begin times, or none.</summary>
         private Reply SetTimes(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             JObject body = call.BodyObject();
             DateTime date = DateOf(body["date"]);
             CourseRecord setting = _courses.LastOrDefault(c => c.TeacherId == teacher.Id);
@@ -317,7 +317,7 @@ namespace MelvoLor.Server
 
         private Reply DeleteTime(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             LessonRecord slot = LessonOf((string)call.BodyObject()["id"]);
             if (slot.TeacherId != teacher.Id || slot.CourseId != "0" || slot.Students.Count > 0)
             {
@@ -394,7 +394,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply SaveCourse(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             JObject body = call.BodyObject();
             CourseRecord course = _courses.FirstOrDefault(c => c.Id == (string)body["id"] && c.TeacherId == teacher.Id);
             if ((string)body["status"] != null)
@@ -427,7 +427,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply PublishCourse(Call call)
         {
-            UserRecord teacher = TeacherOf(call);
+            UserRecord teacher = LessonTeacherOf(call);
             JObject body = call.BodyObject();
             var course = new CourseRecord
             {

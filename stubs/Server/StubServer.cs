@@ -40,6 +40,7 @@ namespace MelvoLor.Server
             StorageFolder = Path.GetFullPath(storageFolder);
             AddCoreRoutes();
             AddLessonsRoutes();
+            AddQuestionRoutes();
         }
 
         public string StorageFolder { get; }

@@ -16,8 +16,6 @@ namespace MelvoLor.ViewModel
         private IEnumerable<VipLessonAvailableTimeDetailInfo> _vipLessonAvailableTimeList =
             new List<VipLessonAvailableTimeDetailInfo>();
         private Dictionary<string, StudentNicknameInfo> _studentInfos = new Dictionary<string, StudentNicknameInfo>();
-        private IEnumerable<TopTeacherStagesSubjectsInfo> _topTeacherStageSubjects =
-            new List<TopTeacherStagesSubjectsInfo>();
 
         /// <summary>The published lessons, or the lessons of one cloud course.</summary>
         public ObservableCollection<LessonDetailInfoWrapper> LessonListWrappers { get; } =
@@ -50,17 +48,6 @@ namespace MelvoLor.ViewModel
             {
                 _studentInfos = value;
                 RaisePropertyChanged("StudentInfos");
-            }
-        }
-
-        /// <summary>The stages, each with its subjects, the teacher teaches.</summary>
-        public IEnumerable<TopTeacherStagesSubjectsInfo> TopTeacherStageSubjects
-        {
-            get { return _topTeacherStageSubjects; }
-            private set
-            {
-                _topTeacherStageSubjects = value;
-                RaisePropertyChanged("TopTeacherStageSubjects");
             }
         }
 
@@ -130,13 +117,6 @@ namespace MelvoLor.ViewModel
                 studentInfos[student.Username] = student;
             }
             StudentInfos = studentInfos;
-        }
-
-        public void UpdateTopTeacherSubject()
-        {
-            var teacher = RenbeVelExchange.Instance.GetTopTeacherDetailInfo(
-                new GetTopTeacherDetailRequestInfo { UserId = CurrentUserId });
-            TopTeacherStageSubjects = teacher?.StageSubject ?? new List<TopTeacherStagesSubjectsInfo>();
         }
 
         private static void Refill<T>(ObservableCollection<T> list, IEnumerable<T> items)
