@@ -41,6 +41,7 @@ namespace MelvoLor.Server
             AddCoreRoutes();
             AddLessonsRoutes();
             AddQuestionRoutes();
+            AddMicroLessonRoutes();
         }
 
         public string StorageFolder { get; }
