@@ -32,13 +32,13 @@ namespace MelvoLor.Server
             public DateTime Date;
             public TimeSpan Begin, End;
             public int Price, Limit = 1;
-            public List<Booking> Students = new List<Booking>();
+            public List<LessonBooking> Students = new List<LessonBooking>();
 
             public DateTime Start => Date + Begin;
             public DateTime Finish => Date + End;
         }
 
-        private sealed class Booking
+        private sealed class LessonBooking
         {
             public UserRecord Student;
             public string Score, Comment;
@@ -54,7 +54,7 @@ namespace MelvoLor.Server
             lock (_sync)
             {
                 LessonRecord lesson = _lessons.First(l => l.Id == lessonId);
-                lesson.Students.Add(new Booking { Student = _data.Users.First(u => u.Username == studentUsername) });
+                lesson.Students.Add(new LessonBooking { Student = _data.Users.First(u => u.Username == studentUsername) });
                 if (subjectName != null)
                 {
                     lesson.SubjectName = subjectName;
@@ -76,7 +76,7 @@ namespace MelvoLor.Server
             Map("POST", "vip/times", SetTimes);
             Map("POST", "vip/times/delete", DeleteTime);
             Map("POST", "vip/times/list", ListTimes);
-            Map("POST", "vip/comments", Comment);
+            Map("POST", "vip/comments", LessonComment);
             Map("POST", "cloud/classes", SaveCourse);
             Map("POST", "cloud/lessons/publish", PublishCourse);
             Map("POST", "cloud/lessons/detail", CourseDetail);
@@ -84,7 +84,7 @@ namespace MelvoLor.Server
             Map("POST", "teachers/top", TopTeacher);
         }
 
-        private UserRecord LessonTeacherOf(Call call)
+        private UserRecord SchedulingTeacherOf(Call call)
         {
             UserRecord user = UserOf(call);
             if (!user.IsTeacher)
@@ -149,7 +149,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply SetLesson(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             JObject body = call.BodyObject();
             LessonRecord lesson;
             if ((string)body["id"] != null)
@@ -212,7 +212,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply DeleteLessons(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             JObject body = call.BodyObject();
             List<LessonRecord> lessons = (string)body["id"] != null
                 ? _lessons.Where(l => l.Id == (string)body["id"]).ToList()
@@ -232,7 +232,7 @@ namespace MelvoLor.Server
 
         private Reply DeleteCourse(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             string id = (string)call.BodyObject()["id"];
             CourseRecord course = _courses.FirstOrDefault(c => c.Id == id && c.TeacherId == teacher.Id);
             if (course == null)
@@ -283,7 +283,7 @@ namespace MelvoLor.Server
         /// <summary>Opens a 45-minute VIP slot at each of the comma-separated begin times, or none.</summary>
         private Reply SetTimes(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             JObject body = call.BodyObject();
             DateTime date = DateOf(body["date"]);
             CourseRecord setting = _courses.LastOrDefault(c => c.TeacherId == teacher.Id);
@@ -317,7 +317,7 @@ namespace MelvoLor.Server
 
         private Reply DeleteTime(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             LessonRecord slot = LessonOf((string)call.BodyObject()["id"]);
             if (slot.TeacherId != teacher.Id || slot.CourseId != "0" || slot.Students.Count > 0)
             {
@@ -345,14 +345,19 @@ namespace MelvoLor.Server
 
         /// <summary>
         /// With "score", the student who booked lesson "id" comments on it; without, the caller's
-        /// comment on it (a teacher reads the first student's).
+        /// comment on it (a teacher reads the first student's). An id that is no lesson here is
+        /// left to the next "vip/comments" route.
         /// </summary>
-        private Reply Comment(Call call)
+        private Reply LessonComment(Call call)
         {
             UserRecord user = UserOf(call);
             JObject body = call.BodyObject();
-            LessonRecord lesson = LessonOf((string)body["id"]);
-            Booking booking = user.IsTeacher && lesson.TeacherId == user.Id
+            LessonRecord lesson = _lessons.FirstOrDefault(l => l.Id == (string)body["id"]);
+            if (lesson == null)
+            {
+                return null;
+            }
+            LessonBooking booking = user.IsTeacher && lesson.TeacherId == user.Id
                 ? lesson.Students.FirstOrDefault()
                 : lesson.Students.FirstOrDefault(b => b.Student == user);
             if (booking == null)
@@ -394,7 +399,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply SaveCourse(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             JObject body = call.BodyObject();
             CourseRecord course = _courses.FirstOrDefault(c => c.Id == (string)body["id"] && c.TeacherId == teacher.Id);
             if ((string)body["status"] != null)
@@ -427,7 +432,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply PublishCourse(Call call)
         {
-            UserRecord teacher = LessonTeacherOf(call);
+            UserRecord teacher = SchedulingTeacherOf(call);
             JObject body = call.BodyObject();
             var course = new CourseRecord
             {

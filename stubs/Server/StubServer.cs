@@ -137,6 +137,7 @@ namespace MelvoLor.Server
 
         private Reply Dispatch(HttpListenerRequest request, string path)
         {
+            Call call = null;
             foreach (Route route in _routes)
             {
                 if (route.Method != request.HttpMethod)
@@ -157,12 +158,19 @@ namespace MelvoLor.Server
                     continue;
                 }
 
-                var call = new Call(request, path, rest);
+                // The body is read once: a handler that answers null leaves the request to the
+                // next route of the path (two areas may share one path).
+                call = call ?? new Call(request, path, rest);
+                call.Rest = rest;
                 try
                 {
                     lock (_sync)
                     {
-                        return route.Handler(call);
+                        Reply reply = route.Handler(call);
+                        if (reply != null)
+                        {
+                            return reply;
+                        }
                     }
                 }
                 catch (ReplyError error)
