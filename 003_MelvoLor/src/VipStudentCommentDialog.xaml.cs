@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Teldato.Common;
-using MelvoLor.SDK;
 using MelvoLor.ViewModel;
 
 namespace MelvoLor

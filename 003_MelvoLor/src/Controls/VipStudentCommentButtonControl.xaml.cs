@@ -31,7 +31,7 @@ namespace MelvoLor.Controls
         /// </summary>
         private void VipCourseMessageContentUserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (ZenneLiaViewModel.Instance.CurrentUserDetailInfo.GroupId == "2")
+            if (HoorayClientViewModel.Instance.CurrentUserDetailInfo.GroupId == "2")
             {
                 return;
             }
@@ -59,7 +59,7 @@ namespace MelvoLor.Controls
             {
                 // This is the same GroupId check as on DataContextChanged, so the click does
                 // nothing for that group even if the button is visible.
-                if (ZenneLiaViewModel.Instance.CurrentUserDetailInfo.GroupId == "2")
+                if (HoorayClientViewModel.Instance.CurrentUserDetailInfo.GroupId == "2")
                 {
                     return;
                 }
@@ -87,7 +87,7 @@ namespace MelvoLor.Controls
         {
             try
             {
-                if (ZenneLiaViewModel.Instance.CurrentUserDetailInfo.GroupId == "2")
+                if (HoorayClientViewModel.Instance.CurrentUserDetailInfo.GroupId == "2")
                 {
                     return;
                 }

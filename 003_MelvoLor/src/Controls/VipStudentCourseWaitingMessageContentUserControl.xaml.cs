@@ -87,7 +87,7 @@ namespace MelvoLor.Controls
                             // The first student's Id selects the thread, so Students needs at
                             // least one entry, or the exception is logged by the catch below. The
                             // list refresh finishes before ShowDialog blocks.
-                            ZenneLiaViewModel.Instance.UpdateVipLessonMessagesList(prepareToLesonDetailInfo.Students[0].Id);
+                            HoorayClientViewModel.Instance.UpdateVipLessonMessagesList(prepareToLesonDetailInfo.Students[0].Id);
                             var messageWindow = new VipLessonMessageWindow(prepareToLesonDetailInfo.Students[0].Id)
                             {
                                 Owner = Application.Current.MainWindow

@@ -21,7 +21,7 @@ namespace MelvoLor.Controls
         public VipStudentFutureLessonNumber()
         {
             InitializeComponent();
-            ZenneLiaViewModel.Instance.VipStudentReservedFutureLessonList.CollectionChanged +=
+            HoorayClientViewModel.Instance.VipStudentReservedFutureLessonList.CollectionChanged +=
                 VipStudentReservedStudentReservedFutureLessonListLessonListWrappers_CollectionChanged;
             DataContextChanged += VipStudentReservedStudentReservedFutureLessonListLessonNumber_DataContextChanged;
         }
@@ -41,7 +41,7 @@ namespace MelvoLor.Controls
             {
                 // 得到预约列表的当前索引，然后增加1，最后更改显示内容
                 NumberTextBlock.Text =
-                    (ZenneLiaViewModel.Instance.VipStudentReservedFutureLessonList.IndexOf(lessonDetailInfo) + 1) +
+                    (HoorayClientViewModel.Instance.VipStudentReservedFutureLessonList.IndexOf(lessonDetailInfo) + 1) +
                     ".";
             }
         }

@@ -29,7 +29,7 @@ namespace MelvoLor.Controls
 
         private void SearchLessonBtn_Click(object sender, RoutedEventArgs e)
         {
-            ZenneLiaViewModel.Instance.UpdateStudentLessonList("1", SearchLessonTxtBox.Text);
+            HoorayClientViewModel.Instance.UpdateStudentLessonList("1", SearchLessonTxtBox.Text);
             // The request has already taken the text, so clearing afterwards is safe.
             SearchLessonTxtBox.Text = "";
         }

@@ -247,12 +247,26 @@ namespace MelvoLor.RenbeVel
     }
 
     /// <summary>
-    /// A lesson a student has booked.
+    /// A lesson a student has booked: Id is the booking (the reserve id of its messages and its
+    /// comment), ScheduleId the lesson; Score is "" until the student has rated the lesson;
+    /// Students holds the one booking as the teacher sees it.
     /// </summary>
     public class StudentVIPLessonDetailInfo : CloudLessonDetailSchedule
     {
         [JsonProperty(PropertyName = "schedule_id")]
         public string ScheduleId { set; get; }
+        [JsonProperty(PropertyName = "msg")]
+        public string Msg { set; get; }
+        [JsonProperty(PropertyName = "total_messages")]
+        public string TotalMessages { set; get; }
+        [JsonProperty(PropertyName = "rating")]
+        public string Rating { set; get; }
+        [JsonProperty(PropertyName = "score")]
+        public string Score { set; get; }
+        [JsonProperty(PropertyName = "teacher_avatar")]
+        public string TeacherAvatar { set; get; }
+        [JsonProperty(PropertyName = "students")]
+        public List<VIPLessonStudentInfo> Students { set; get; }
     }
 
     public class StudentVipLessonDetailPagedInfo

@@ -27,6 +27,7 @@ namespace MelvoLor.Controls.WhiteBoard
 
         private Stopwatch _stopwatch = new Stopwatch();
         private Thread _dragThread;
+        private readonly ManualResetEvent _running = new ManualResetEvent(true);
         private TimeSpan _dragtimeSpan;
 
         public event EventHandler DragCompleted;
@@ -108,7 +109,7 @@ namespace MelvoLor.Controls.WhiteBoard
             {
                 try
                 {
-                    this._dragThread.Abort();
+                    this.DropWorker();
                 }
                 catch (Exception)
                 {
@@ -132,7 +133,7 @@ namespace MelvoLor.Controls.WhiteBoard
             {
                 try
                 {
-                    this._dragThread.Suspend();
+                    this._running.Reset();
                 }
                 catch (Exception)
                 {
@@ -148,7 +149,7 @@ namespace MelvoLor.Controls.WhiteBoard
             {
                 try
                 {
-                    this._dragThread.Resume();
+                    this._running.Set();
                 }
                 catch (Exception)
                 {
@@ -164,7 +165,7 @@ namespace MelvoLor.Controls.WhiteBoard
             this._stopwatch.Reset();
             try
             {
-                if (this._dragThread != null) this._dragThread.Abort();
+                if (this._dragThread != null) this.DropWorker();
             }
             catch (Exception)
             {
@@ -178,7 +179,7 @@ namespace MelvoLor.Controls.WhiteBoard
             {
                 try
                 {
-                    this._dragThread.Abort();
+                    this.DropWorker();
                 }
                 catch (Exception)
                 {
@@ -190,12 +191,31 @@ namespace MelvoLor.Controls.WhiteBoard
             this._dragThread = new Thread(new ThreadStart(() =>
             {
                 // Set inside the worker so the offset changes only after any previous worker has
-                // been aborted.
+                // been dropped.
                 this._dragtimeSpan = timeSpan;
                 this.InnerDragTo(timeSpan);
             }));
             this._dragThread.SetApartmentState(System.Threading.ApartmentState.STA);
             this._dragThread.Start();
+        }
+
+        /// <summary>
+        /// Ends the worker: it sees it is no longer _dragThread where it loops and stops there; a
+        /// paused one is let go first.
+        /// </summary>
+        private void DropWorker()
+        {
+            this._dragThread = null;
+            this._running.Set();
+        }
+
+        /// <summary>
+        /// Waits while paused; false once Stop, Start or DragTo has replaced this worker.
+        /// </summary>
+        private bool KeepRunning()
+        {
+            this._running.WaitOne();
+            return Thread.CurrentThread == this._dragThread;
         }
 
         private void NormalPostMessage()
@@ -205,9 +225,9 @@ namespace MelvoLor.Controls.WhiteBoard
             JArray clone = this.AllMessages == null ? null : this.AllMessages.DeepClone() as JArray;
             if (clone != null)
             {
-                while (clone.Count > 0)
+                while (clone.Count > 0 && this.KeepRunning())
                 {
-                    ReplayControlManager.FilterDataBeforeCertainTimeAndInput(clone, this.GetCurrentTimeSpan(), this._parent);
+                    this.FilterDataBeforeCertainTimeAndInput(clone, this.GetCurrentTimeSpan(), this._parent);
                     // Polls about every 15 ms until every message has been delivered.
                     Thread.Sleep(15);
                 }
@@ -221,16 +241,16 @@ namespace MelvoLor.Controls.WhiteBoard
             {
                 // Catches up in one pass to the target. The stopwatch restarts only afterwards, so
                 // replay time is measured from the target rather than including the catch-up work.
-                ReplayControlManager.FilterDataBeforeCertainTimeAndInput(clone, timeSpan, this._parent);
+                this.FilterDataBeforeCertainTimeAndInput(clone, timeSpan, this._parent);
                 this._stopwatch.Restart();
                 // Raised on the worker thread, not the UI thread.
                 if (this.DragCompleted != null)
                 {
                     this.DragCompleted(this, EventArgs.Empty);
                 }
-                while (clone.Count > 0)
+                while (clone.Count > 0 && this.KeepRunning())
                 {
-                    ReplayControlManager.FilterDataBeforeCertainTimeAndInput(clone, this.GetCurrentTimeSpan(), this._parent);
+                    this.FilterDataBeforeCertainTimeAndInput(clone, this.GetCurrentTimeSpan(), this._parent);
                     Thread.Sleep(15);
                 }
             }
@@ -241,7 +261,7 @@ namespace MelvoLor.Controls.WhiteBoard
         /// the first newer one stops the scan. The loop count bounds it to the array length. A
         /// message without "pts" throws.
         /// </summary>
-        private static void FilterDataBeforeCertainTimeAndInput(JArray temp, TimeSpan timeSpan, Teldato.Common.Controls.WhiteBoard whiteBoard)
+        private void FilterDataBeforeCertainTimeAndInput(JArray temp, TimeSpan timeSpan, Teldato.Common.Controls.WhiteBoard whiteBoard)
         {
             List<JObject> remove = new List<JObject>();
             for (int i = temp.Count - 1; i >= 0; i--)
@@ -267,6 +287,7 @@ namespace MelvoLor.Controls.WhiteBoard
             }
             foreach (var item in remove)
             {
+                if (Thread.CurrentThread != this._dragThread) return;
                 ReceiveAndMessageData receiveAndMessageData = item.ToObject<ReceiveAndMessageData>();
                 if (receiveAndMessageData != null && receiveAndMessageData.XmppData.Count > 0)
                 {
