@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;
 using System.Threading;
-using MelvoLor.Controls.Windows;
 
 
 namespace MelvoLor.Controls.UserControls
