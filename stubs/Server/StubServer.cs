@@ -39,6 +39,7 @@ namespace MelvoLor.Server
             _data = JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(dataFile));
             StorageFolder = Path.GetFullPath(storageFolder);
             AddCoreRoutes();
+            AddStudentRoutes();
         }
 
         public string StorageFolder { get; }
