@@ -42,6 +42,7 @@ namespace MelvoLor.Server
             AddLessonsRoutes();
             AddQuestionRoutes();
             AddMicroLessonRoutes();
+            AddStudentRoutes();
         }
 
         public string StorageFolder { get; }
