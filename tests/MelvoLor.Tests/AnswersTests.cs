@@ -25,14 +25,7 @@ namespace MelvoLor.Tests
         public AnswersTests(ServerFixture fixture)
         {
             _fixture = fixture;
-            Assert.Equal(LoginResult.Ok, RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
-            {
-                GrantType = "password",
-                Username = "teacher",
-                Password = "teacher123",
-                AllowTeacherToLogin = "1",
-                AllowStudentToLogin = "1"
-            }));
+            Assert.Equal(LoginResult.Ok, ServerFixture.Login("teacher", "teacher123"));
         }
 
         /// <summary>A new open 数学 初中 question, picked from the list as the 答疑 tab shows it.</summary>

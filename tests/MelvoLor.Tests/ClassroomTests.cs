@@ -34,14 +34,7 @@ namespace MelvoLor.Tests
 
         private static void Login(string username)
         {
-            Assert.Equal(LoginResult.Ok, RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
-            {
-                GrantType = "password",
-                Username = username,
-                Password = username + "123",
-                AllowTeacherToLogin = "1",
-                AllowStudentToLogin = "1"
-            }));
+            Assert.Equal(LoginResult.Ok, ServerFixture.Login(username, username + "123"));
         }
 
         /// <summary>The account enters the room as CloudLessonWindow.JoinChatRoomById does.</summary>

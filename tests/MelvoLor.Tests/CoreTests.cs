@@ -15,22 +15,10 @@ namespace MelvoLor.Tests
             _fixture = fixture;
         }
 
-        private static LoginResult Login(string username, string password)
-        {
-            return RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
-            {
-                GrantType = "password",
-                Username = username,
-                Password = password,
-                AllowTeacherToLogin = "1",
-                AllowStudentToLogin = "1"
-            });
-        }
-
         [Fact]
         public void Login_WithTheRightPassword_IsOkAndHoldsTheUsersDetail()
         {
-            Assert.Equal(LoginResult.Ok, Login("teacher", "teacher123"));
+            Assert.Equal(LoginResult.Ok, ServerFixture.Login("teacher", "teacher123"));
 
             UserDetailInfo detail = UserManager.Instance.CurrentUserDetailInfo;
             Assert.Equal("teacher", detail.Username);
@@ -40,7 +28,7 @@ namespace MelvoLor.Tests
         [Fact]
         public void Login_WithAWrongPassword_Fails()
         {
-            Assert.Equal(LoginResult.Failed, Login("student", "wrong"));
+            Assert.Equal(LoginResult.Failed, ServerFixture.Login("student", "wrong"));
         }
 
         [Fact]

@@ -27,14 +27,7 @@ namespace MelvoLor.Tests
 
         private static void Login(string username, string password)
         {
-            Assert.Equal(LoginResult.Ok, RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
-            {
-                GrantType = "password",
-                Username = username,
-                Password = password,
-                AllowTeacherToLogin = "1",
-                AllowStudentToLogin = "1"
-            }));
+            Assert.Equal(LoginResult.Ok, ServerFixture.Login(username, password));
         }
 
         private static string Day(int days)

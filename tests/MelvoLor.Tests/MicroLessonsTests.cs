@@ -25,14 +25,7 @@ namespace MelvoLor.Tests
         public MicroLessonsTests(ServerFixture fixture)
         {
             _fixture = fixture;
-            Assert.Equal(LoginResult.Ok, RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
-            {
-                GrantType = "password",
-                Username = "teacher",
-                Password = "teacher123",
-                AllowTeacherToLogin = "1",
-                AllowStudentToLogin = "1"
-            }));
+            Assert.Equal(LoginResult.Ok, ServerFixture.Login("teacher", "teacher123"));
         }
 
         /// <summary>What PublishMicroLesson records for the lesson (price "2", public).</summary>

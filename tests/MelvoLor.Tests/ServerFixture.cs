@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using MelvoLor.RenbeVel;
 using MelvoLor.Server;
 using Xunit;
 
@@ -31,6 +32,21 @@ namespace MelvoLor.Tests
         }
 
         public StubServer Server { get; }
+
+        /// <summary>
+        /// Logs in through the client's own call, with the request the login window sends.
+        /// </summary>
+        public static LoginResult Login(string username, string password)
+        {
+            return RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
+            {
+                GrantType = "password",
+                Username = username,
+                Password = password,
+                AllowTeacherToLogin = "1",
+                AllowStudentToLogin = "1"
+            });
+        }
 
         public void Dispose()
         {

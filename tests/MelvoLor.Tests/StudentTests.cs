@@ -31,14 +31,7 @@ namespace MelvoLor.Tests
 
         private static void LoginAs(string username, string password)
         {
-            Assert.Equal(LoginResult.Ok, RenbeVelExchange.Instance.Login(new UserLoginRequestInfo
-            {
-                GrantType = "password",
-                Username = username,
-                Password = password,
-                AllowTeacherToLogin = "1",
-                AllowStudentToLogin = "1"
-            }));
+            Assert.Equal(LoginResult.Ok, ServerFixture.Login(username, password));
         }
 
         /// <summary>What the over tab lists (its search box empty or not).</summary>
