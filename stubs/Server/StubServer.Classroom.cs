@@ -81,7 +81,7 @@ namespace MelvoLor.Server
         /// <summary>The signed-in teacher's documents, TeacherFilePageSize a page ("page", default 1).</summary>
         private Reply TeacherFiles(Call call)
         {
-            UserRecord user = LessonTeacherOf(call);
+            UserRecord user = TeacherOf(call);
             List<JObject> files = _teacherFiles.Where(f => (string)f["user_id"] == user.Id).ToList();
             int page;
             if (!int.TryParse(call.Request.QueryString["page"] ?? "1", out page) || page < 1)
@@ -108,7 +108,7 @@ namespace MelvoLor.Server
         /// <summary>One of the teacher's own documents by "id", as TeacherFileDetails.</summary>
         private Reply TeacherFile(Call call)
         {
-            UserRecord user = LessonTeacherOf(call);
+            UserRecord user = TeacherOf(call);
             JObject file = _teacherFiles.FirstOrDefault(f => (string)f["id"] == call.Request.QueryString["id"]
                                                              && (string)f["user_id"] == user.Id);
             if (file == null)
@@ -148,7 +148,7 @@ namespace MelvoLor.Server
 
         private Reply TeacherStart(Call call)
         {
-            LessonTeacherOf(call);
+            TeacherOf(call);
             JObject body = call.BodyObject();
             if (string.IsNullOrEmpty((string)body["id"]) || string.IsNullOrEmpty((string)body["classroom_id"]))
             {
@@ -187,16 +187,6 @@ namespace MelvoLor.Server
             _beats.TryGetValue(key, out beats);
             _beats[key] = beats + 1;
             return Ok();
-        }
-
-        private UserRecord LessonTeacherOf(Call call)
-        {
-            UserRecord user = UserOf(call);
-            if (!user.IsTeacher)
-            {
-                throw new ReplyError(403, "only a teacher");
-            }
-            return user;
         }
 
         private UserRecord LessonStudentOf(Call call)

@@ -84,16 +84,6 @@ namespace MelvoLor.Server
             Map("POST", "teachers/top", TopTeacher);
         }
 
-        private UserRecord SchedulingTeacherOf(Call call)
-        {
-            UserRecord user = UserOf(call);
-            if (!user.IsTeacher)
-            {
-                throw new ReplyError(403, "only a teacher sets lessons");
-            }
-            return user;
-        }
-
         /// <summary>The "teacher_id" of the body, else the caller.</summary>
         private string TeacherIdOf(Call call)
         {
@@ -149,7 +139,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply SetLesson(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             JObject body = call.BodyObject();
             LessonRecord lesson;
             if ((string)body["id"] != null)
@@ -212,7 +202,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply DeleteLessons(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             JObject body = call.BodyObject();
             List<LessonRecord> lessons = (string)body["id"] != null
                 ? _lessons.Where(l => l.Id == (string)body["id"]).ToList()
@@ -232,7 +222,7 @@ namespace MelvoLor.Server
 
         private Reply DeleteCourse(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             string id = (string)call.BodyObject()["id"];
             CourseRecord course = _courses.FirstOrDefault(c => c.Id == id && c.TeacherId == teacher.Id);
             if (course == null)
@@ -283,7 +273,7 @@ namespace MelvoLor.Server
         /// <summary>Opens a 45-minute VIP slot at each of the comma-separated begin times, or none.</summary>
         private Reply SetTimes(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             JObject body = call.BodyObject();
             DateTime date = DateOf(body["date"]);
             CourseRecord setting = _courses.LastOrDefault(c => c.TeacherId == teacher.Id);
@@ -317,7 +307,7 @@ namespace MelvoLor.Server
 
         private Reply DeleteTime(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             LessonRecord slot = LessonOf((string)call.BodyObject()["id"]);
             if (slot.TeacherId != teacher.Id || slot.CourseId != "0" || slot.Students.Count > 0)
             {
@@ -399,7 +389,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply SaveCourse(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             JObject body = call.BodyObject();
             CourseRecord course = _courses.FirstOrDefault(c => c.Id == (string)body["id"] && c.TeacherId == teacher.Id);
             if ((string)body["status"] != null)
@@ -432,7 +422,7 @@ namespace MelvoLor.Server
         /// </summary>
         private Reply PublishCourse(Call call)
         {
-            UserRecord teacher = SchedulingTeacherOf(call);
+            UserRecord teacher = TeacherOf(call);
             JObject body = call.BodyObject();
             var course = new CourseRecord
             {

@@ -140,16 +140,6 @@ namespace MelvoLor.Server
             };
         }
 
-        private UserRecord TeacherOf(Call call)
-        {
-            UserRecord user = UserOf(call);
-            if (!user.IsTeacher)
-            {
-                throw new ReplyError(403, "only a teacher answers questions");
-            }
-            return user;
-        }
-
         private static bool Verified(UserRecord teacher, QuestionRecord q)
         {
             return teacher.VerifySubjects.Any(s => (string)s["subject"]["subject_id"] == q["subject_id"]

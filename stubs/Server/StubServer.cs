@@ -216,5 +216,18 @@ namespace MelvoLor.Server
             }
             return user;
         }
+
+        /// <summary>
+        /// The user of the request, who must be a teacher; a student answers code 403.
+        /// </summary>
+        private UserRecord TeacherOf(Call call)
+        {
+            UserRecord user = UserOf(call);
+            if (!user.IsTeacher)
+            {
+                throw new ReplyError(403, "only a teacher");
+            }
+            return user;
+        }
     }
 }
