@@ -68,17 +68,4 @@ namespace MelvoLor.Controls
             }
         }
     }
-
-    /// <summary>
-    /// Key is the id of the chosen document, which GetCurTeacherFilesInfo takes.
-    /// </summary>
-    public class TeacherFileSelectedEventArgs : EventArgs
-    {
-        public TeacherFileSelectedEventArgs(string key)
-        {
-            Key = key;
-        }
-
-        public string Key { get; set; }
-    }
 }
