@@ -118,15 +118,5 @@ namespace MelvoLor.ViewModel
             }
             StudentInfos = studentInfos;
         }
-
-        private static void Refill<T>(ObservableCollection<T> list, IEnumerable<T> items)
-        {
-            list.Clear();
-            if (items == null) return;
-            foreach (var item in items)
-            {
-                list.Add(item);
-            }
-        }
     }
 }

@@ -51,14 +51,10 @@ namespace MelvoLor.ViewModel
         {
             var request = new GetMyPublishedMicroLessonListRequestionInfo { PageSize = pageSize.ToString() };
             MyPublishedMicroLessonsListInfo info = RenbeVelExchange.Instance.GetMyPublishedMicroLessonList(request, page);
-            MyPublishedMicroLessonsList.Clear();
+            Refill(MyPublishedMicroLessonsList, info?.Data);
             if (info == null)
             {
                 return;
-            }
-            foreach (MicroLessonsInfo microLesson in info.Data)
-            {
-                MyPublishedMicroLessonsList.Add(microLesson);
             }
             MyPublishedMicroLessonsPageCount = info.PageCount;
             IsMyPublishedMicroLessonsListUpdateComplete = true;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading;
 using MelvoLor.Controls;
 using MelvoLor.RenbeVel;
@@ -157,14 +158,10 @@ namespace MelvoLor.ViewModel
         {
             var request = new GetVerifyQuestionListRequestionInfo { SubjectId = subjectId, StageId = stageId };
             QuestionListInfo info = RenbeVelExchange.Instance.GetVerifyQuestionsListInfo(request, page);
-            QuestionList.Clear();
+            Refill(QuestionList, info?.Items.Select(question => new AnswerInfoWrapper(question)));
             if (info == null)
             {
                 return;
-            }
-            foreach (QuestionInfo question in info.Items)
-            {
-                QuestionList.Add(new AnswerInfoWrapper(question));
             }
             QuestionListPageCount = info.TotalPageNumber;
         }
@@ -176,14 +173,10 @@ namespace MelvoLor.ViewModel
         public void UpdateMyAnswerList(MyQuestionStatus status, int page)
         {
             AnswerListInfo info = RenbeVelExchange.Instance.GetMyAnswers(new GetMyAskAnswerInfo(status), page);
-            MyAnswerList.Clear();
+            Refill(MyAnswerList, info?.Items.Select(answer => new AnswerInfoWrapper(answer)));
             if (info == null)
             {
                 return;
-            }
-            foreach (AnswerInfo answer in info.Items)
-            {
-                MyAnswerList.Add(new AnswerInfoWrapper(answer));
             }
             MyAnswerListPageCount = info.TotalPageNumber;
         }

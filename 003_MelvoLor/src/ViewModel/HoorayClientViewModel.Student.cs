@@ -48,19 +48,11 @@ namespace MelvoLor.ViewModel
             int totalPage = RenbeVelExchange.Instance.GetStudentReservedVipLessonsTotalPage(request);
             var lessons = RenbeVelExchange.Instance.GetStudentReservedVipLessonsInfo(status, totalPage);
 
-            VipStudentReservedFutureLessonList.Clear();
-            if (lessons == null)
-            {
-                return;
-            }
-            var found = lessons.Where(lesson => Matches(lesson, search));
+            var found = (lessons ?? Enumerable.Empty<StudentVIPLessonDetailInfo>()).Where(lesson => Matches(lesson, search));
             found = status == "0"
                 ? found.OrderBy(lesson => lesson.Date.Date + lesson.BeginTime)
                 : found.OrderByDescending(lesson => lesson.Date.Date + lesson.BeginTime);
-            foreach (var lesson in found)
-            {
-                VipStudentReservedFutureLessonList.Add(new VipStudentPrepareToLessonDetailInfoWrapper(lesson));
-            }
+            Refill(VipStudentReservedFutureLessonList, found.Select(lesson => new VipStudentPrepareToLessonDetailInfoWrapper(lesson)));
         }
 
         private static bool Matches(StudentVIPLessonDetailInfo lesson, string search)
@@ -82,14 +74,7 @@ namespace MelvoLor.ViewModel
             var messages = RenbeVelExchange.Instance.GetVipLessonMessageDialogueInfos(
                 new GetVIPLessonMessagesRequestInfo { ReserverId = reserveId });
 
-            VipLessonMessagesList.Clear();
-            if (messages != null)
-            {
-                foreach (var message in messages)
-                {
-                    VipLessonMessagesList.Add(new VipLessonMessageInfoWrapper(message));
-                }
-            }
+            Refill(VipLessonMessagesList, messages?.Select(message => new VipLessonMessageInfoWrapper(message)));
             if (UpdateVipLessonMessagesListCompleted != null)
             {
                 UpdateVipLessonMessagesListCompleted(this, EventArgs.Empty);

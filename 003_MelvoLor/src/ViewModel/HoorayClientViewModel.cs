@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using MelvoLor.RenbeVel;
 using Teldato.Common.Core.MVVM;
 
@@ -29,6 +31,19 @@ namespace MelvoLor.ViewModel
             {
                 _currentUserDetailInfo = value;
                 RaisePropertyChanged("CurrentUserDetailInfo");
+            }
+        }
+
+        /// <summary>
+        /// Replaces the list's items; null leaves it empty.
+        /// </summary>
+        private static void Refill<T>(ObservableCollection<T> list, IEnumerable<T> items)
+        {
+            list.Clear();
+            if (items == null) return;
+            foreach (var item in items)
+            {
+                list.Add(item);
             }
         }
     }
