@@ -203,9 +203,7 @@ namespace MelvoLor.Server
             }
 
             string score = (string)body["score"];
-            string[] labels = { "一般", "很好", "非常好" };
-            int level = Array.IndexOf(new[] { "0", "1", "2" }, score);
-            if (level < 0)
+            if (Array.IndexOf(new[] { "0", "1", "2" }, score) < 0)
             {
                 return Error(400, "score is 0, 1 or 2");
             }
@@ -216,7 +214,7 @@ namespace MelvoLor.Server
             booking.Comment = new JObject
             {
                 ["comment"] = (string)body["comment"],
-                ["label"] = labels[level],
+                ["label"] = LabelOf(score),
                 ["score"] = score,
                 ["judge_at"] = DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss")
             };
