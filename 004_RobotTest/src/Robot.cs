@@ -70,6 +70,8 @@ namespace RobotTest
                 //找到程序位置
                 string progPath = System.IO.Path.Combine(GlobalMethods.GetBinPath(), "RobotUnit.exe");
                 ProcessStartInfo startInfo = new ProcessStartInfo(progPath, str);
+                // 机器人不读本程序的控制台输入（.NET 默认继承它），只有本程序读用户输入的 q
+                startInfo.RedirectStandardInput = true;
                 //开启一个进程
                 Process currentProc = Process.Start(startInfo);
                 this.Process = currentProc;
