@@ -55,6 +55,7 @@ namespace MelvoLor
         private DispatcherTimer UpdateMembersDispatcherTimer = new DispatcherTimer();
         private DispatcherTimer SendSyncIndexDispatcherTimer = new DispatcherTimer();
         private DispatcherTimer SendSyncImageListDispatherTimer = new DispatcherTimer(); 
+        private DispatcherTimer RecordTimeDispatcherTimer = new DispatcherTimer();
         private string BoardDataLogPath = "";
         public object ReceiveMessageLockObject = new object();
         int teacherDelayTimes = 0;   //教师端延时次数
@@ -1775,6 +1776,10 @@ namespace MelvoLor
         {
             try
             {
+                foreach (DispatcherTimer timer in new[] { HandleReceiveMessageDispatcherTimer, UpdateMembersDispatcherTimer, SendSyncIndexDispatcherTimer, SendSyncImageListDispatherTimer, RecordTimeDispatcherTimer, _studentBeatTimer })
+                {
+                    timer.Stop();
+                }
             }
             catch (Exception ex)
             {
@@ -2041,6 +2046,7 @@ namespace MelvoLor
                 AgoraHelper.hrmedia_setLogFile(GlobalMethods.GetBinPath() + "\\agorasdk.log");
                 AgoraHelper.hrmedia_start(VipLessonDetail.GetChatroomId(), 0, false, true);
                 RenbeVelExchange.Instance.StartRecord(VipLessonDetail.GetChatroomId());
+                RenbeVelExchange.Instance.VipLessonTeacherBegin(VipLessonDetail.GetScheduleId(), VipLessonDetail.GetChatroomId());
             }
             else
             {
@@ -2059,10 +2065,9 @@ namespace MelvoLor
             }
 
             _stopwatch.Start();
-            var timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromSeconds(0.2);
-            timer.Tick += Timer_Tick;
-            timer.Start();
+            RecordTimeDispatcherTimer.Interval = TimeSpan.FromSeconds(0.2);
+            RecordTimeDispatcherTimer.Tick += Timer_Tick;
+            RecordTimeDispatcherTimer.Start();
         }
 
         void Timer_Tick(object sender, EventArgs e)
@@ -2081,15 +2086,9 @@ namespace MelvoLor
             if (now.TimeOfDay > (VipLessonDetail.GetEndTime() + new TimeSpan(0, 15, 0)))
             {
                 GlobalMethods.LogInfo("课程到达时间，自动结束");
-                if (GlobalMethods.ShowDialog("当前课程已经结束。", HoorayMessageBoxType.OK) == HoorayDialogResult.OK)
-                {
-                    if (_isClassOver)
-                    {
-                        return;
-                    }
-                    _isClassOver = true;
-                    StopToRecord();
-                }
+                _isClassOver = true;
+                GlobalMethods.ShowDialog("当前课程已经结束。", HoorayMessageBoxType.OK);
+                StopToRecord();
             }
         }
 
