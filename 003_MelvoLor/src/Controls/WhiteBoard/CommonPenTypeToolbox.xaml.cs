@@ -83,8 +83,8 @@ namespace MelvoLor.Controls.WhiteBoard
         }
 
         /// <summary>
-        /// Named for speaking rights, but it is wired to the board's IsEnabledChanged, so the menu
-        /// always mirrors the board's IsEnabled.
+        /// Named for speaking rights, but it is wired to the board's IsEnabledChanged, so the menu's
+        /// items mirror the board's IsEnabled; the hand-up stays clickable, to ask for speaking.
         /// </summary>
         private void Parent_CouldSpeakChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -93,13 +93,9 @@ namespace MelvoLor.Controls.WhiteBoard
 
         private void UpdateIsEnabled()
         {
-            if (_whiteBoard.IsEnabled)
+            foreach (UIElement item in MainMenu.Items)
             {
-                MainMenu.IsEnabled = true;
-            }
-            else
-            {
-                MainMenu.IsEnabled = false;
+                item.IsEnabled = _whiteBoard.IsEnabled || item == HandupMenuItem;
             }
         }
 
