@@ -54,6 +54,9 @@ namespace MelvoLor.View
 
             #endregion
             InitializeComponent();
+            // The bindings select the saved account while InitializeComponent runs, before the
+            // password box exists, so its password is filled in here.
+            UserPasswordBox.Password = LoginViewModel.Instance.CurrentUser.UserPassword;
 
             #region 登录结果通知窗口
 
@@ -201,7 +204,7 @@ namespace MelvoLor.View
                     try
                     {
                         GlobalMethods.LogInfo("从{0}升级到{1}，下载地址：{2}", cv, vi.VersionName, "http://updates.example/" + vi.VersionUrl);
-                        Process.Start("http://updates.example/" + vi.VersionUrl);
+                        Process.Start(new ProcessStartInfo("http://updates.example/" + vi.VersionUrl) { UseShellExecute = true });
                         Close();
                     }
                     catch (Exception e)
@@ -293,9 +296,11 @@ namespace MelvoLor.View
                                         GlobalMethods.LogInfo("教师没有认证科目，进入认证窗口");
                                         AuthenticationDialog authenticationDialog = new AuthenticationDialog();
                                         // Hidden, not closed, before the modal dialog; ShowDialog
-                                        // blocks here until the dialog closes.
+                                        // blocks here until the dialog closes, and the program
+                                        // ends then.
                                         this.Hide();
                                         authenticationDialog.ShowDialog();
+                                        Application.Current.Shutdown();
                                         return;
                                     }
                                 }
@@ -305,6 +310,7 @@ namespace MelvoLor.View
                                     AuthenticationDialog authenticationDialog = new AuthenticationDialog();
                                     this.Hide();
                                     authenticationDialog.ShowDialog();
+                                    Application.Current.Shutdown();
                                     return;
                                 }
                             }
@@ -387,7 +393,7 @@ namespace MelvoLor.View
                     // Picking a saved account swaps the whole CurrentUser. Setting Password below
                     // fires PasswordChanged, which writes the same value back into it.
                     loginViewModel.CurrentUser = cBox.SelectedItem as UserLoginConfigViewModel;
-                    if (loginViewModel.CurrentUser != null)
+                    if (loginViewModel.CurrentUser != null && UserPasswordBox != null)
                     {
                         UserPasswordBox.Password = loginViewModel.CurrentUser.UserPassword;
                     }
