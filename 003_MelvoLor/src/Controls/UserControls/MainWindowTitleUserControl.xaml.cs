@@ -22,7 +22,7 @@ namespace MelvoLor.Controls.UserControls
         #region 属性
         /// <summary>
         /// Window state requested by the title buttons, defaulting to Normal. The buttons only set
-        /// this property. The control itself never changes a Window.
+        /// this property; the main window (View/HoorayClient.xaml) binds its WindowState to it.
         /// </summary>
         public static readonly DependencyProperty UserControlStateProperty = DependencyProperty.Register("UserControlState", typeof(WindowState), typeof(MainWindowTitleUserControl), new PropertyMetadata(WindowState.Normal));
 
