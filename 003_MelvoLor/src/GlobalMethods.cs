@@ -7,9 +7,9 @@ using MelvoLor.RenbeVel;
 namespace MelvoLor
 {
     /// <summary>
-    /// The program's helpers. The bin folder, version and machine helpers are Hooray.Common's;
-    /// the log goes through this program's own logger (zennelia.log), and the message box is this
-    /// program's window.
+    /// The program's helpers. The bin folder and machine helpers are Hooray.Common's; the version
+    /// is this program's (HoorayClient), the log goes through this program's own logger
+    /// (zennelia.log), and the message box is this program's window.
     /// </summary>
     public static class GlobalMethods
     {
@@ -31,12 +31,12 @@ namespace MelvoLor
 
         public static FileVersionInfo GetCurrentApplicationVesion()
         {
-            return Teldato.Common.GlobalMethods.GetCurrentApplicationVesion();
+            return FileVersionInfo.GetVersionInfo(typeof(GlobalMethods).Assembly.Location);
         }
 
         public static string GetCurrentApplicationVesionString()
         {
-            return Teldato.Common.GlobalMethods.GetCurrentApplicationVesionString();
+            return "v" + GetCurrentApplicationVesion().ProductVersion;
         }
 
         public static string GetCurrentOsMachineName()

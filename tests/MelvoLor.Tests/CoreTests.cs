@@ -32,9 +32,13 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
-        public void VersionDetection_ReadsTheServersVersion()
+        public void VersionDetection_ReadsTheServersVersion_WhichIsTheProgramsOwn()
         {
             Assert.Equal("2.0.2.0", RenbeVelExchange.Instance.VersionDetection().VersionName);
+
+            // What the login window compares it with, and what the about box shows.
+            Assert.Equal("2.0.2.0", GlobalMethods.GetCurrentApplicationVesion().ProductVersion);
+            Assert.Equal("HoorayClient", GlobalMethods.GetCurrentApplicationVesion().ProductName);
         }
 
         [Fact]
