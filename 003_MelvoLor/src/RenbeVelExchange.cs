@@ -584,6 +584,8 @@ namespace MelvoLor
 
                 ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, TimeoutCallback, request, DefaultTimeout,
                     true);
+                // The program shuts down right after logging out, so the answer is waited for.
+                result.AsyncWaitHandle.WaitOne(DefaultTimeout);
             }
             catch (Exception ex)
             {

@@ -74,15 +74,16 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
-        public void Logout_TurnsAutoLoginOffInTheSavedSettings()
+        public void Logout_EndsTheServerSessionAndTurnsAutoLoginOffInTheSavedSettings()
         {
-            TorlaVex.Instance.LoginAdminCinfigs["teacher"] = new LoginAdiminConfigs { UserName = "teacher", IsAutoLogin = true };
-            TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+            Assert.Equal(LoginResult.Ok, LoginAs("teacher", "teacher123", true));
 
             // What the settings menu's logout does before it restarts the program.
+            RenbeVelExchange.Instance.Logout();
             TorlaVex.Instance.LoginAdminCinfigs["teacher"].IsAutoLogin = false;
             TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
 
+            Assert.Null(RenbeVelExchange.Instance.GetCurrentUserDetailInfo());
             var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
             Assert.False(saved.LoginAdminCinfigs["teacher"].IsAutoLogin);
         }

@@ -141,6 +141,7 @@ namespace MelvoLor.Controls.UserControls
                 // The logout callback is empty, so the result is ignored and the steps below run
                 // without waiting for it.
                 ClientAPI.Logout(NIMLogoutType.kNIMLogoutAppExit, HandleLogoutResult);
+                RenbeVelExchange.Instance.Logout();
 
                 GlobalMethods.LogInfo("用户{0}登出云信", loginedUser.Username);
 

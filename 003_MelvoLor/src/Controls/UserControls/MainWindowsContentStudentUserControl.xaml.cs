@@ -94,6 +94,7 @@ namespace MelvoLor.Controls.UserControls
                 // The logout result is ignored. The callback below is empty and nothing waits for
                 // it.
                 ClientAPI.Logout(NIMLogoutType.kNIMLogoutAppExit, HandleLogoutResult);
+                RenbeVelExchange.Instance.Logout();
 
                 UserDetailInfo loginedUser = UserManager.Instance.CurrentUserDetailInfo;
 
