@@ -286,9 +286,9 @@ namespace MelvoLor.Controls
             switch (_stageName)
             {
                 case "高中":
-                    RadioButton1.IsChecked = true;
                     _stageName = "高一";
                     RadioButton1.Content = "高一";
+                    RadioButton1.IsChecked = true;
 
                     RadioButton2.Content = "高二";
                     RadioButton3.Content = "高三";
@@ -297,9 +297,9 @@ namespace MelvoLor.Controls
                     RadioButton6.Visibility = Visibility.Hidden;
                     break;
                 case "初中":
-                    RadioButton1.IsChecked = true;
                     _stageName = "初一";
                     RadioButton1.Content = "初一";
+                    RadioButton1.IsChecked = true;
 
                     RadioButton2.Content = "初二";
                     RadioButton3.Content = "初三";
@@ -308,9 +308,9 @@ namespace MelvoLor.Controls
                     RadioButton6.Visibility = Visibility.Hidden;
                     break;
                 case "小学":
-                    RadioButton1.IsChecked = true;
                     _stageName = "一年级";
                     RadioButton1.Content = "一年级";
+                    RadioButton1.IsChecked = true;
 
                     RadioButton2.Content = "二年级";
                     RadioButton3.Content = "三年级";
