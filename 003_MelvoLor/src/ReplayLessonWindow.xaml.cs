@@ -307,21 +307,22 @@ namespace MelvoLor
 
 
         /// <summary>
-        /// The slider is also moved by the timer every half second, so small differences are
-        /// ignored; only a jump of more than 5 seconds from the replay's current time counts as a
-        /// user seek.
+        /// The slider is also moved by the timer every half second to the audio's position, so
+        /// small differences are ignored; only a jump of more than 5 seconds from the audio's
+        /// position counts as a user seek, and it moves the audio with the board.
         /// </summary>
         private void ReplaySlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             // Seconds are truncated to whole seconds before comparing and seeking.
             var time = new TimeSpan(0, 0, 0, (int)e.NewValue);
-            if (Math.Abs((time - ReplayInstance.GetCurrentTimeSpan()).TotalSeconds) > 5)
+            if (Math.Abs((time - AudioMediaElement.Position).TotalSeconds) > 5)
             {
                 // The pause button is locked and the audio paused until the replay reports the
                 // seek finished.
                 ReplayPauseButton.IsEnabled = false;
                 ReplayPauseButton.Content = "正在恢复...";
                 AudioMediaElement.Pause();
+                AudioMediaElement.Position = time;
                 // Subscribed per seek and removed in the handler, so each seek gets one completion
                 // callback.
                 ReplayInstance.DragCompleted += ReplayInstance_DragCompleted;
