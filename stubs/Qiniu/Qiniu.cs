@@ -1,5 +1,6 @@
 // Stand-in for the Qiniu cloud-storage SDK (old resumable-upload API): a working replacement
-// that keeps the uploaded files in a local storage folder, as <folder>/<bucket>/<key>.
+// that keeps the uploaded files in a local storage folder, as <folder>/<bucket>/<key> (the key
+// made a file name by Config.FileNameOf).
 // The folder is the setting "QiniuStorageFolder" of the program's config file
 // (default: <temp>/MelvoLorStorage); the server stand-in serves the same folder.
 using System;
@@ -7,6 +8,7 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -30,6 +32,15 @@ namespace Qiniu.Conf
             {
                 STORAGE_FOLDER = Path.Combine(Path.GetTempPath(), "MelvoLorStorage");
             }
+        }
+
+        /// <summary>
+        /// The stored file's name for a key: each character Windows refuses in a name (the ':' of
+        /// a log's time key) becomes '_'. The server stand-in finds the file by the same rule.
+        /// </summary>
+        public static string FileNameOf(string key)
+        {
+            return Regex.Replace(key, "[:*?\"<>|]", "_");
         }
     }
 }
@@ -203,7 +214,7 @@ namespace Qiniu.IO.Resumable
                     throw new UnauthorizedAccessException("invalid or expired upload token");
                 }
                 Conf.Config.Init();
-                string target = Path.Combine(Conf.Config.STORAGE_FOLDER, bucket, key);
+                string target = Path.Combine(Conf.Config.STORAGE_FOLDER, bucket, Conf.Config.FileNameOf(key));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 long size = 0;
                 using (FileStream input = File.OpenRead(localFile))

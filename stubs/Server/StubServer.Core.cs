@@ -124,11 +124,12 @@ namespace MelvoLor.Server
         }
 
         /// <summary>
-        /// The bytes of storageFolder/bucket/key; the query (e.g. "?imageView2/...") is ignored.
+        /// The bytes of storageFolder/bucket/key, the key made a file name as stubs/Qiniu stores
+        /// it; the query (e.g. "?imageView2/...") is ignored.
         /// </summary>
         private Reply StoredFile(Call call)
         {
-            string file = Path.GetFullPath(Path.Combine(StorageFolder, call.Rest));
+            string file = Path.GetFullPath(Path.Combine(StorageFolder, Qiniu.Conf.Config.FileNameOf(call.Rest)));
             if (!file.StartsWith(StorageFolder + Path.DirectorySeparatorChar, StringComparison.Ordinal)
                 || !File.Exists(file))
             {

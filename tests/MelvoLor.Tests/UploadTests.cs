@@ -1,19 +1,23 @@
+using System;
 using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Qiniu.Conf;
 using Teldato.Common.Core;
 using Xunit;
 
 namespace MelvoLor.Tests
 {
+    [Collection(ServerCollection.Name)]
     public class UploadTests
     {
-        public UploadTests()
+        public UploadTests(ServerFixture fixture)
         {
-            Config.STORAGE_FOLDER = Directory.CreateTempSubdirectory().FullName;
+            Config.STORAGE_FOLDER = fixture.Server.StorageFolder;
         }
 
         [Fact]
-        public void PutFile_StoresTheFileUnderBucketAndKey_RaisingProgressAndFinish()
+        public async Task PutFile_StoresTheFileUnderBucketAndKey_RaisingProgressAndFinish_AndTheKeysUrlServesIt()
         {
             string local = Path.GetTempFileName();
             File.WriteAllBytes(local, new byte[10]);
@@ -23,12 +27,20 @@ namespace MelvoLor.Tests
             qiniu.Extra.Notify += (s, e) => progress += e.BlkSize;
             qiniu.Put.PutFinished += (s, e) => finished = e;
 
-            var ret = qiniu.PutFile("ask", local, "a.png");
+            // LogManager's key: the time, whose ':' Windows refuses in a file name.
+            string key = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffff") + "_pc.log";
+
+            var ret = qiniu.PutFile(QiniuConfigs.BucketLog, local, key);
 
             Assert.True(ret.OK);
             Assert.Same(ret, finished);
             Assert.Equal(10, progress);
-            Assert.Equal(10, new FileInfo(Path.Combine(Config.STORAGE_FOLDER, "ask", "a.png")).Length);
+            Assert.Equal(10, new FileInfo(Path.Combine(Config.STORAGE_FOLDER, "log", key.Replace(':', '_'))).Length);
+            // PutLogFileFinished reports the key's URL.
+            using (var http = new HttpClient())
+            {
+                Assert.Equal(10, (await http.GetByteArrayAsync(QiniuConfigs.PrefixLogURL + key)).Length);
+            }
         }
 
         [Fact]
