@@ -31,7 +31,7 @@ namespace MelvoLor.Server
         public string Path { get; }
 
         /// <summary>For a route mapped as "prefix/*": the unescaped part after "prefix/".</summary>
-        public string Rest { get; internal set; }
+        public string Rest { get; }
 
         public string BodyText { get; }
 

@@ -1,9 +1,11 @@
 // Plain stand-in of the backend server: the teacher's 云课堂 routes and their state. A teacher's
 // courses (cloud/classes; listed as the lesson settings whose price new VIP slots take), the
-// lessons (VIP time slots have course "0"; a cloud course's lessons have its id), the students who
-// booked a lesson (booking happens outside the client: Reserve stands in for it) and their
-// comments. Dates go out as yyyy-MM-dd, times as hh:mm:ss, and every lesson carries the server's
-// "now", from which the client tells over, now and waiting apart.
+// lessons (VIP time slots have course "0"; a cloud course's lessons have its id) and the bookings
+// of the students who took a lesson, with their messages and comments (booking happens outside
+// the client: the server books some when it starts, StubServer.Student.cs, and Reserve stands in
+// for more). Dates go out as yyyy-MM-dd, times as hh:mm:ss (a lesson's end past midnight as
+// 1.hh:mm:ss), and every lesson carries the server's "now", from which the client tells over, now
+// and waiting apart.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,28 +40,31 @@ namespace MelvoLor.Server
             public DateTime Finish => Date + End;
         }
 
+        /// <summary>
+        /// A student's booking of a lesson: its id ("r1", ...) is the reserve id of its messages
+        /// and its comment.
+        /// </summary>
         private sealed class LessonBooking
         {
+            public string Id;
             public UserRecord Student;
             public string Score, Comment;
             public DateTime? JudgeAt;
+            public readonly List<JObject> Messages = new List<JObject>();
         }
 
-        /// <summary>
-        /// Books the lesson for the student, as the booking outside the client does; a VIP slot
-        /// takes the subject the student chose.
-        /// </summary>
-        public void Reserve(string lessonId, string studentUsername, string subjectName = null)
+        /// <summary>Books the lesson for the student, as the booking outside the client does.</summary>
+        public void Reserve(string lessonId, string studentUsername)
         {
             lock (_sync)
             {
-                LessonRecord lesson = _lessons.First(l => l.Id == lessonId);
-                lesson.Students.Add(new LessonBooking { Student = _data.Users.First(u => u.Username == studentUsername) });
-                if (subjectName != null)
-                {
-                    lesson.SubjectName = subjectName;
-                }
+                Book(_lessons.First(l => l.Id == lessonId), _data.Users.First(u => u.Username == studentUsername));
             }
+        }
+
+        private void Book(LessonRecord lesson, UserRecord student)
+        {
+            lesson.Students.Add(new LessonBooking { Id = "r" + (_lessons.Sum(l => l.Students.Count) + 1), Student = student });
         }
 
         private void AddLessonsRoutes()
@@ -76,7 +81,6 @@ namespace MelvoLor.Server
             Map("POST", "vip/times", SetTimes);
             Map("POST", "vip/times/delete", DeleteTime);
             Map("POST", "vip/times/list", ListTimes);
-            Map("POST", "vip/comments", LessonComment);
             Map("POST", "cloud/classes", SaveCourse);
             Map("POST", "cloud/lessons/publish", PublishCourse);
             Map("POST", "cloud/lessons/detail", CourseDetail);
@@ -333,51 +337,6 @@ namespace MelvoLor.Server
                 })));
         }
 
-        /// <summary>
-        /// With "score", the student who booked lesson "id" comments on it; without, the caller's
-        /// comment on it (a teacher reads the first student's). An id that is no lesson here is
-        /// left to the next "vip/comments" route.
-        /// </summary>
-        private Reply LessonComment(Call call)
-        {
-            UserRecord user = UserOf(call);
-            JObject body = call.BodyObject();
-            LessonRecord lesson = _lessons.FirstOrDefault(l => l.Id == (string)body["id"]);
-            if (lesson == null)
-            {
-                return null;
-            }
-            LessonBooking booking = user.IsTeacher && lesson.TeacherId == user.Id
-                ? lesson.Students.FirstOrDefault()
-                : lesson.Students.FirstOrDefault(b => b.Student == user);
-            if (booking == null)
-            {
-                return Error(404, "没有评价");
-            }
-            if ((string)body["score"] != null)
-            {
-                if (user != booking.Student)
-                {
-                    return Error(403, "只有学生能评价");
-                }
-                booking.Score = (string)body["score"];
-                booking.Comment = (string)body["comment"];
-                booking.JudgeAt = DateTime.Now;
-                return Ok();
-            }
-            if (booking.JudgeAt == null)
-            {
-                return Error(404, "没有评价");
-            }
-            return Ok(new JObject
-            {
-                ["comment"] = booking.Comment,
-                ["label"] = LabelOf(booking.Score),
-                ["score"] = booking.Score,
-                ["judge_at"] = booking.JudgeAt.Value.ToString("yyyy-MM-dd HH:mm:ss")
-            });
-        }
-
         private static string LabelOf(string score)
         {
             return score == "2" ? "非常好" : score == "1" ? "很好" : "一般";
@@ -533,10 +492,17 @@ namespace MelvoLor.Server
             };
         }
 
+        /// <summary>
+        /// A lesson as VIPLessonDetailInfo reads it. Its room is chatroom_id, and chatroom_ids its
+        /// other rooms, which CloudLessonWindow joins too; an over lesson's recording is
+        /// record/&lt;room&gt;.mp4 of the storage folder.
+        /// </summary>
         private JObject LessonJson(LessonRecord lesson, bool withStudents)
         {
             DateTime now = DateTime.Now;
             UserRecord teacher = _data.Users.FirstOrDefault(u => u.Id == lesson.TeacherId);
+            int number = int.Parse(lesson.Id, CultureInfo.InvariantCulture);
+            string room = (100000 + number).ToString(CultureInfo.InvariantCulture);
             var json = new JObject
             {
                 ["id"] = lesson.Id,
@@ -547,7 +513,7 @@ namespace MelvoLor.Server
                 ["username"] = teacher?.Username,
                 ["date"] = lesson.Date.ToString("yyyy-MM-dd"),
                 ["begintime"] = lesson.Begin.ToString(@"hh\:mm\:ss"),
-                ["endtime"] = lesson.End.ToString(@"hh\:mm\:ss"),
+                ["endtime"] = lesson.End.ToString("c"),
                 ["price"] = lesson.Price,
                 ["limit"] = lesson.Limit,
                 ["num"] = lesson.Students.Count,
@@ -556,26 +522,41 @@ namespace MelvoLor.Server
                 ["subject_gid"] = lesson.SubjectGid,
                 ["subject_name"] = lesson.SubjectName,
                 ["desc"] = lesson.Desc,
-                ["chatroom_id"] = (100000 + int.Parse(lesson.Id, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture),
+                ["chatroom_id"] = room,
+                ["chatroom_ids"] = (200000 + number) + "," + (300000 + number),
+                ["classroom_record"] = lesson.Finish <= now ? Address + "files/record/" + room + ".mp4" : string.Empty,
                 ["can_join"] = lesson.Start <= now && now < lesson.Finish ? "1" : "0",
                 ["now"] = now.ToString("yyyy-MM-dd HH:mm:ss"),
                 ["judged_num"] = lesson.Students.Count(b => b.JudgeAt != null),
-                ["stu_msg_total"] = 0
+                ["stu_msg_total"] = lesson.Students.Sum(b => b.Messages.Count)
             };
             if (withStudents)
             {
-                json["students"] = new JArray(lesson.Students.Select(b => new JObject
-                {
-                    ["id"] = b.Student.Id,
-                    ["username"] = b.Student.Username,
-                    ["avatar"] = b.Student.Avatar,
-                    ["comment"] = b.Comment,
-                    ["label"] = b.JudgeAt == null ? null : LabelOf(b.Score),
-                    ["score"] = b.Score,
-                    ["judge_at"] = b.JudgeAt?.ToString("yyyy-MM-dd HH:mm:ss")
-                }));
+                json["students"] = new JArray(lesson.Students.Select(StudentJson));
             }
             return json;
+        }
+
+        /// <summary>A booking as VIPLessonStudentInfo reads it: its id, the student and the comment.</summary>
+        private static JObject StudentJson(LessonBooking booking)
+        {
+            JObject json = CommentJson(booking);
+            json["id"] = booking.Id;
+            json["username"] = booking.Student.Username;
+            json["avatar"] = booking.Student.Avatar;
+            return json;
+        }
+
+        /// <summary>The student's comment on a booking (nulls until the student rated it).</summary>
+        private static JObject CommentJson(LessonBooking booking)
+        {
+            return new JObject
+            {
+                ["comment"] = booking.Comment,
+                ["label"] = booking.JudgeAt == null ? null : LabelOf(booking.Score),
+                ["score"] = booking.Score,
+                ["judge_at"] = booking.JudgeAt?.ToString("yyyy-MM-dd HH:mm:ss")
+            };
         }
     }
 }

@@ -139,7 +139,6 @@ namespace MelvoLor.Server
 
         private Reply Dispatch(HttpListenerRequest request, string path)
         {
-            Call call = null;
             foreach (Route route in _routes)
             {
                 if (route.Method != request.HttpMethod)
@@ -160,19 +159,12 @@ namespace MelvoLor.Server
                     continue;
                 }
 
-                // The body is read once: a handler that answers null leaves the request to the
-                // next route of the path (two areas may share one path).
-                call = call ?? new Call(request, path, rest);
-                call.Rest = rest;
+                var call = new Call(request, path, rest);
                 try
                 {
                     lock (_sync)
                     {
-                        Reply reply = route.Handler(call);
-                        if (reply != null)
-                        {
-                            return reply;
-                        }
+                        return route.Handler(call);
                     }
                 }
                 catch (ReplyError error)

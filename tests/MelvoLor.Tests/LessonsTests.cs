@@ -148,21 +148,21 @@ namespace MelvoLor.Tests
         [Fact]
         public void VipSettings_DeletingASlot_TakesItOffTheDayUnlessItIsBooked()
         {
-            Assert.True(OpenSlots(Day(33), "15:00:00,16:00:00"));
+            Assert.True(OpenSlots(Day(33), "15:00:00"));
             _vm.UpdateVipLessonList(Day(33));
-            string free = _vm.VipLessonListWrappers[0].Id;
-            string booked = _vm.VipLessonListWrappers[1].Id;
-            _fixture.Server.Reserve(booked, "student", "英语");
+            string free = Assert.Single(_vm.VipLessonListWrappers).Id;
+            // The slot the student booked for tomorrow when the server started.
+            _vm.UpdateVipLessonList(Day(1));
+            string booked = _vm.VipLessonListWrappers.Single(row => row.Num == 1).Id;
 
             Assert.True(_exchange.DeleteVipLessonAvailableTimeInfo(new DeleteVipLessonAvailableTimeRequestInfo { Id = free }));
             Assert.False(_exchange.DeleteVipLessonAvailableTimeInfo(new DeleteVipLessonAvailableTimeRequestInfo { Id = booked }));
 
             _vm.UpdateVipLessonList(Day(33));
-            VipLessonDetailInfoWrapper row = Assert.Single(_vm.VipLessonListWrappers);
-            Assert.Equal(booked, row.Id);
-            Assert.Equal("英语", row.SubjectName);
-            Assert.Equal(1, row.Num);
-            Assert.Equal(booked, Assert.Single(_vm.VipLessonAvailableTimeList).Id);
+            Assert.Empty(_vm.VipLessonListWrappers);
+            _vm.UpdateVipLessonList(Day(1));
+            Assert.Equal("英语", _vm.VipLessonListWrappers.Single(row => row.Id == booked).SubjectName);
+            Assert.Contains(_vm.VipLessonAvailableTimeList, slot => slot.Id == booked);
         }
 
         [Fact]
@@ -290,13 +290,17 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
-        public void Published_DetailsShowTheBookedStudents()
+        public void Published_TheStudentsLessonGoingOn_IsTheTeachersWithTheStudentAndTheSameRooms()
         {
-            Assert.True(PublishCourse("物理", Day(38), "16:00:00", 45, out _));
-            LessonDetailInfoWrapper lesson = Published("0", "物理");
-            _fixture.Server.Reserve(lesson.Id, "student");
+            Login("student", "student123");
+            _vm.UpdateStudentLessonList("0", string.Empty);
+            VipStudentPrepareToLessonDetailInfoWrapper booking = _vm.VipStudentReservedFutureLessonList[0];
+            Assert.Equal(CourseOrderState.OrderedTimeNow, booking.CourseOrderState);
+            Login("teacher", "teacher123");
 
-            // CloudLessonDetailWindow reloads its lesson; the classroom reads the students' names.
+            // 上课 reloads the lesson with its students; the classroom reads the students' names.
+            _vm.UpdateVipLessonListFromStatus("0");
+            LessonDetailInfoWrapper lesson = _vm.LessonListWrappers.Single(l => l.Id == booking.GetScheduleId());
             _vm.UpdateVipLessonListFromId(lesson.Id);
             _vm.UpdateStudentInfos(lesson.GetScheduleId());
 
@@ -304,8 +308,15 @@ namespace MelvoLor.Tests
             Assert.NotSame(lesson, reloaded);
             Assert.Equal(1, reloaded.Num);
             Assert.Equal("student", Assert.Single(reloaded.Students).Username);
-            Assert.Equal(CourseOrderState.OrderedTimeWaiting, reloaded.CourseOrderState);
+            Assert.Equal(CourseOrderState.OrderedTimeNow, reloaded.CourseOrderState);
+            Assert.Equal("1", reloaded.CanJoin);
             Assert.Equal("小明", _vm.StudentInfos["student"].Nickname);
+            Assert.Equal("0", booking.CourseId);
+            Assert.Equal(booking.CourseId, reloaded.CourseId);
+            // CloudLessonWindow parses the room and each of the other rooms as numbers, on both sides.
+            Assert.Equal(booking.GetChatroomId(), reloaded.GetChatroomId());
+            Assert.Equal(booking.GetOtherChatroomIds(), reloaded.GetOtherChatroomIds());
+            Assert.All(reloaded.GetOtherChatroomIds().Split(',').Append(reloaded.GetChatroomId()), room => long.Parse(room));
         }
 
         [Fact]
@@ -322,34 +333,6 @@ namespace MelvoLor.Tests
 
             Assert.Null(Published("0", "化学"));
             Assert.NotNull(Published("0", "生物"));
-        }
-
-        [Fact]
-        public void Published_StudentsComment_IsWhatTheTeacherSees()
-        {
-            Assert.True(_exchange.DirectSetVipLessonInfo(new SetVIPLessonRequestInfo
-            {
-                Date = Day(-2), BeginTime = "19:00:00", EndTime = "19:45:00", Price = 50
-            }));
-            _vm.UpdateVipLessonList(Day(-2));
-            string id = _vm.VipLessonListWrappers.Single().Id;
-            _fixture.Server.Reserve(id, "student", "数学");
-
-            Login("student", "student123");
-            Assert.True(_exchange.SetVipLessonComment(new SetVipLessonCommentRequestInfo { Id = id, Score = "2", Comment = "讲得清楚" }));
-            Assert.Equal("非常好", _exchange.GetVIPLessonCommentInfo(new GetVIPLessonCommentRequestInfo { Id = id }).Label);
-            Login("teacher", "teacher123");
-
-            // ShowCommetBtn (enabled by JudgedNum) reloads the lesson with its students.
-            _vm.UpdateVipLessonListFromStatus("1");
-            Assert.Equal(1, _vm.LessonListWrappers.Single(l => l.Id == id).JudgedNum);
-            var lessons = _exchange.GetVipLessonsInfo(new GetTeacherVIPLessonsRequestInfo { Id = id, WithStudent = "1" });
-            VIPLessonStudentInfo student = new LessonDetailInfoWrapper(lessons.Single()).Students[0];
-            Assert.Equal("student", student.Username);
-            Assert.Equal("讲得清楚", student.Comment);
-            Assert.Equal("2", student.Score);
-            Assert.Equal("非常好", student.Label);
-            Assert.False(string.IsNullOrEmpty(student.JudgeAt));
         }
 
         [Theory]

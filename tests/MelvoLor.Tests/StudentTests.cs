@@ -90,7 +90,7 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
-        public void Message_SentByTheStudent_IsReadBackAsTheirs_AndCounted()
+        public void Message_SentByTheStudent_IsReadBackAsTheirs_AndCountedAndAnsweredByTheTeacher()
         {
             LoginAs("student", "student123");
             ViewModel.UpdateStudentLessonList("0", string.Empty);
@@ -113,10 +113,22 @@ namespace MelvoLor.Tests
             ViewModel.UpdateStudentLessonList("0", string.Empty);
             Assert.Equal("1", ViewModel.VipStudentReservedFutureLessonList.Single(l => l.Id == lesson.Id).TotalMessages);
 
-            // The teacher reads the same thread; the message is someone else's there.
+            // The teacher's list counts it (查看留言 opens only then) and opens the thread by the
+            // lesson's id; the message is someone else's there, and the teacher answers it.
             LoginAs("teacher", "teacher123");
+            ViewModel.UpdateVipLessonListFromStatus("0");
+            LessonDetailInfoWrapper taught = ViewModel.LessonListWrappers.Single(l => l.Id == lesson.ScheduleId);
+            Assert.Equal(1, taught.StuMsgTotal);
+            ViewModel.UpdateVipLessonMessagesList(taught.Id);
+            message = Assert.Single(ViewModel.VipLessonMessagesList);
+            Assert.Equal("老师好，明天见", message.Content);
+            Assert.Equal(MessageOwner.Others, message.MessageOwner);
+            Assert.True(RenbeVelExchange.Instance.SetVipLessonMessage(taught.Id, "明天见"));
+
+            LoginAs("student", "student123");
             ViewModel.UpdateVipLessonMessagesList(reserveId);
-            Assert.Equal(MessageOwner.Others, Assert.Single(ViewModel.VipLessonMessagesList).MessageOwner);
+            Assert.Equal("明天见", ViewModel.VipLessonMessagesList[1].Content);
+            Assert.Equal(MessageOwner.Others, ViewModel.VipLessonMessagesList[1].MessageOwner);
         }
 
         [Fact]
@@ -130,7 +142,7 @@ namespace MelvoLor.Tests
         }
 
         [Fact]
-        public void Comment_SetByTheStudent_IsReadBack_AndTheListShowsTheLessonRated()
+        public void Comment_SetByTheStudent_IsReadBack_AndTheListsShowTheLessonRated()
         {
             VipStudentPrepareToLessonDetailInfoWrapper lesson = OverLessons()[2];
             Assert.Equal(string.Empty, lesson.Score);
@@ -150,6 +162,18 @@ namespace MelvoLor.Tests
             Assert.Equal("非常好", comment.Label);
             Assert.True(DateTime.Now - comment.JudgeAt < TimeSpan.FromMinutes(1));
             Assert.Equal("2", OverLessons().Single(l => l.Id == lesson.Id).Score);
+
+            // The teacher's over list enables 查看评价 by JudgedNum, which reloads the lesson with its students.
+            LoginAs("teacher", "teacher123");
+            ViewModel.UpdateVipLessonListFromStatus("1");
+            Assert.Equal(1, ViewModel.LessonListWrappers.Single(l => l.Id == lesson.ScheduleId).JudgedNum);
+            var lessons = RenbeVelExchange.Instance.GetVipLessonsInfo(new GetTeacherVIPLessonsRequestInfo { Id = lesson.ScheduleId, WithStudent = "1" });
+            VIPLessonStudentInfo student = new LessonDetailInfoWrapper(lessons.Single()).Students[0];
+            Assert.Equal("student", student.Username);
+            Assert.Equal("讲得很清楚", student.Comment);
+            Assert.Equal("2", student.Score);
+            Assert.Equal("非常好", student.Label);
+            Assert.False(string.IsNullOrEmpty(student.JudgeAt));
         }
 
         [Theory]
