@@ -1,8 +1,6 @@
 // Plain stand-in of the backend server: the program. MelvoLor.Server [port] [storageFolder]
 // serves on http://127.0.0.1:port/ (default 5080) until Enter, end of input or Ctrl+C.
 using System;
-using System.Configuration;
-using System.IO;
 using System.Threading;
 
 namespace MelvoLor.Server
@@ -17,7 +15,9 @@ namespace MelvoLor.Server
                 Console.Error.WriteLine("usage: MelvoLor.Server [port] [storageFolder]");
                 return 2;
             }
-            string storageFolder = args.Length > 1 ? args[1] : DefaultStorageFolder();
+            // By default the folder stubs/Qiniu stores into (its QiniuStorageFolder setting).
+            Qiniu.Conf.Config.Init();
+            string storageFolder = args.Length > 1 ? args[1] : Qiniu.Conf.Config.STORAGE_FOLDER;
 
             var server = new StubServer(StubServer.DefaultDataFile, storageFolder);
             server.Log = Console.Out;
@@ -42,16 +42,6 @@ namespace MelvoLor.Server
             done.Wait();
             server.Stop();
             return 0;
-        }
-
-        /// <summary>
-        /// The folder stubs/Qiniu stores into: the QiniuStorageFolder setting, else
-        /// temp/MelvoLorStorage.
-        /// </summary>
-        private static string DefaultStorageFolder()
-        {
-            string folder = ConfigurationManager.AppSettings["QiniuStorageFolder"];
-            return string.IsNullOrEmpty(folder) ? Path.Combine(Path.GetTempPath(), "MelvoLorStorage") : folder;
         }
     }
 }
