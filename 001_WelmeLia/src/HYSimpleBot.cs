@@ -32,6 +32,7 @@ public unsafe class HYSimpleBot: IDisposable
       // object.
       Native.RAYSimpleBot_destruct(_pimpl);
       Native.operator_delete(_pimpl);
+      _pimpl = null;
     }
   }
 
