@@ -167,21 +167,32 @@ namespace Norvozo.Framework.Logger
                 LogInfo info = new LogInfo();
                 info.log = sender;
                 info.strMsg = msg;
-                lstLog.Enqueue(info);
+                lock (lstLog)
+                {
+                    lstLog.Enqueue(info);
+                }
             }
         }
 
         /// <summary>
-        /// Handles at most one message per 50 ms tick, opening and closing the file for each line.
+        /// Handles every queued message on each 50 ms tick, opening and closing the file for each line.
         /// A write failure loses only that line.
         /// </summary>
         private static void Run()
         {
             while (isRunning)
             {
-                if (lstLog.Count > 0)
+                while (isRunning)
                 {
-                    LogInfo info = lstLog.Dequeue();
+                    LogInfo info;
+                    lock (lstLog)
+                    {
+                        if (lstLog.Count == 0)
+                        {
+                            break;
+                        }
+                        info = lstLog.Dequeue();
+                    }
                     try
                     {
                         if (info.log != null)

@@ -200,11 +200,10 @@ namespace Norvozo.Framework.Logger
         /// </summary>
         private static void Run()
         {
-            // At most one line is written per 50 ms pass, so about 20 lines per second across all
-            // loggers.
+            // Every queued line is written on each 50 ms pass.
             while (isRunning)
             {
-                if (lstLog.Count > 0)
+                while (isRunning && lstLog.Count > 0)
                 {
                     LogInfo logInfo = lstLog.Dequeue();
                     try
