@@ -44,8 +44,8 @@ namespace Teldato.Common.Controls.Strokes
             // For corners (0,0) and (10,4) the centre is (5,2) and rh is 5.
             Point point = new Point((minPt.X + maxPt.X) / 2, (minPt.Y + maxPt.Y) / 2);
             double rh = (maxPt.X - minPt.X) / 2;
-            // This is min minus max, so rs is never positive; for the example above it is -2.
-            double rs = (minPt.Y - maxPt.Y) / 2;
+            // This is max minus min, so rs is never negative; for the example above it is 2.
+            double rs = (maxPt.Y - minPt.Y) / 2;
 
 
             SolidColorBrush brush = new SolidColorBrush(drawingAttributes.Color);
