@@ -82,15 +82,19 @@ namespace Teldato.Common.Controls.Strokes
                 throw new ArgumentNullException("StylusPoints");
             }
 
-            // Starts at double.MaxValue so any point replaces it; a point is taken when either
-            // coordinate is smaller, not both.
+            // Starts at double.MaxValue so any point replaces it; each coordinate keeps its own
+            // smallest value.
             StylusPoint temp = new StylusPoint(double.MaxValue, double.MaxValue);
 
             foreach (StylusPoint item in this.StylusPoints)
             {
-                if (item.X < temp.X || item.Y < temp.Y)
+                if (item.X < temp.X)
                 {
-                    temp = item;
+                    temp.X = item.X;
+                }
+                if (item.Y < temp.Y)
+                {
+                    temp.Y = item.Y;
                 }
             }
             // With no stylus points this returns (MaxValue, MaxValue).
@@ -104,14 +108,19 @@ namespace Teldato.Common.Controls.Strokes
                 throw new ArgumentNullException("StylusPoints");
             }
 
-            // Starts at the origin, so points with both coordinates negative are never chosen.
-            StylusPoint temp = new StylusPoint(0, 0);
+            // Starts at double.MinValue so any point replaces it; each coordinate keeps its own
+            // largest value.
+            StylusPoint temp = new StylusPoint(double.MinValue, double.MinValue);
 
             foreach (StylusPoint item in this.StylusPoints)
             {
-                if (item.X > temp.X || item.Y > temp.Y)
+                if (item.X > temp.X)
                 {
-                    temp = item;
+                    temp.X = item.X;
+                }
+                if (item.Y > temp.Y)
+                {
+                    temp.Y = item.Y;
                 }
             }
             return temp.ToPoint();
