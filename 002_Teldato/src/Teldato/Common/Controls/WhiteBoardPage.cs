@@ -472,6 +472,7 @@ namespace Teldato.Common.Controls
         public void TeacherLoadPicture(string picturePath, string strFileKey, bool shouldUpload)
         {
             BitmapImage pictureSource = new BitmapImage(new Uri(picturePath));
+            DropPicture();
             _imageGrid = new ImageGrid();
             Image image = new Image();
             image.Tag = strFileKey;
@@ -1167,9 +1168,9 @@ namespace Teldato.Common.Controls
                 var width = 0.0;
                 var height = 0.0;
                 var id = string.Empty;
-                // Once the picture has been dropped, its position comes from the stored stroke
-                // with the same key. If none is found, zeros and an empty id are sent.
-                if (_imageGrid == null)
+                // Unless this picture is the one still being placed, its position comes from the
+                // stored stroke with the same key. If none is found, zeros and an empty id are sent.
+                if (_imageGrid == null || _imageGrid.Tag.ToString() != key)
                 {
                     foreach (var imageStroke in ImageStrokes)
                     {
@@ -1453,6 +1454,8 @@ namespace Teldato.Common.Controls
                     return GetRectangleStroke(points, true);
                 case MouseSelectType.ShapeFillSquare:
                     return GetSquareStroke(points, true);
+                case MouseSelectType.FillShapes:
+                    return GetRectangleStroke(points, true);
                 default:
                     return null;
             }
