@@ -107,6 +107,11 @@ namespace MelvoLor.Tests
             Assert.Equal("student", Assert.Single(classroom.AuthorizationStudents).Username);
             Assert.Empty(classroom.HandupStudents);
 
+            // Granting the authorized student again keeps the one entry, with its avatar.
+            classroom.SetAuthorizationStudent("student");
+            Assert.NotNull(Assert.Single(classroom.AuthorizationStudents).Avatar);
+            Assert.Empty(classroom.NonHandupStudents);
+
             classroom.SetAuthorizationStudent(null);
             Assert.Empty(classroom.AuthorizationStudents);
             Assert.Equal("student", Assert.Single(classroom.NonHandupStudents).Username);

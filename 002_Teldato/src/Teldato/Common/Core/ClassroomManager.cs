@@ -127,6 +127,10 @@ namespace Teldato.Common.Core
                     for (int i = AuthorizationStudents.Count - 1; i >= 0; i--)
                     {
                         ClassroomMemberInfo temp = AuthorizationStudents[i];
+                        if (preState == ClassroomMemberState.Authorization && temp.Username == studentName)
+                        {
+                            continue;
+                        }
 
                         AuthorizationStudents.Remove(temp);
                         temp.ClassroomMemberState = ClassroomMemberState.None;
