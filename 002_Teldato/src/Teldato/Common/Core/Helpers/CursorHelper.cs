@@ -72,7 +72,7 @@ namespace Teldato.Common.Core.Helpers
 
                 var cursor = default(Cursor);
                 // The internal method's parameter count differs by framework build: two takes
-                // shape and transform, four adds two more arguments passed as null here.
+                // shape and transform, four adds the DPI scale factors for X and Y.
                 if (getPointEraseCursor.GetParameters().Length == 2)
                 {
                     cursor = getPointEraseCursor.Invoke(null, new object[] { stylusShape, Matrix.Identity }) as Cursor;
@@ -86,7 +86,7 @@ namespace Teldato.Common.Core.Helpers
                     int xDpi = (int)propertyInfo.GetValue(null, null);
                     int yDpi = (int)propertyInfo2.GetValue(null, null);
 
-                    cursor = getPointEraseCursor.Invoke(null, new object[] { stylusShape, Matrix.Identity, null, null }) as Cursor;
+                    cursor = getPointEraseCursor.Invoke(null, new object[] { stylusShape, Matrix.Identity, xDpi / 96.0, yDpi / 96.0 }) as Cursor;
                 }
                 return cursor;
             }
