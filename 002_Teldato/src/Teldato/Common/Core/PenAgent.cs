@@ -114,7 +114,7 @@ namespace Teldato.Common.Core
                     {
                         if (currentPage.ImageIdList.Contains(syncImageReceiveData.ImageHttpUri))
                         {
-                            return;
+                            continue;
                         }
                         Image img = new Image();
                         img.Stretch = Stretch.Fill;
@@ -135,7 +135,7 @@ namespace Teldato.Common.Core
                     {
                         if (currentPage.ImageIdList.Contains(syncImageReceiveData.ImageId))
                         {
-                            return;
+                            continue;
                         }
                         double top = double.Parse(syncImageReceiveData.ImageY) / double.Parse(receiveData.ScreenHeight) * LocalAnswerBoardHeight;
                         double left = double.Parse(syncImageReceiveData.ImageX) / double.Parse(receiveData.ScreenWidth) * LocalAnswerBoardWidth;
@@ -571,6 +571,8 @@ namespace Teldato.Common.Core
                 {
                     page.Children.Remove(_lastImageGrid);
                 }
+                _lastImageGrid = null;
+                _lastImage = null;
             }
         }
 
