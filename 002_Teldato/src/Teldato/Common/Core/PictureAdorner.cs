@@ -18,7 +18,13 @@ namespace Teldato.Common.Core
         public Image AdornerImage
         {
             get { return _adornerImage; }
-            set { _adornerImage = value; }
+            set
+            {
+                _visualChildren.Remove(_adornerImage);
+                _adornerImage = value;
+                _visualChildren.Add(_adornerImage);
+                InvalidateArrange();
+            }
         }
 
         public PictureAdorner(UIElement adornedElement): base(adornedElement)
