@@ -181,7 +181,10 @@ namespace Teldato.Common
                     {
                         return responseFunc(webResponse);
                     }
-                    return System.Drawing.Image.FromStream(webResponse.GetResponseStream());
+                    MemoryStream imageStream = new MemoryStream();
+                    webResponse.GetResponseStream().CopyTo(imageStream);
+                    imageStream.Position = 0;
+                    return System.Drawing.Image.FromStream(imageStream);
                 }
             }
             catch (Exception)
