@@ -525,7 +525,7 @@ namespace MelvoLor
                                             if (currentUserInfo.GroupId == "2")
                                             {
                                                 if (imageOperationData.XmppUserName != VipLessonDetail.GetTeacherName())
-                                                    return;
+                                                    break;
                                                 localRemotePen.AddImage(imageOperationData.PageNum, imageOperationData.ImageX,
                                                  imageOperationData.ImageY, imageOperationData.ImageWidth,
                                                  imageOperationData.ImageHeight, imageOperationData.ScreenWidth,
@@ -534,7 +534,7 @@ namespace MelvoLor
                                             else
                                             {
                                                 if (imageOperationData.XmppUserName != VipLessonDetail.GetTeacherName())
-                                                    return;
+                                                    break;
                                                 localRemotePen.AddImage(imageOperationData.PageNum, imageOperationData.ImageX,
                                                   imageOperationData.ImageY, imageOperationData.ImageWidth,
                                                   imageOperationData.ImageHeight, imageOperationData.ScreenWidth,
@@ -967,6 +967,11 @@ namespace MelvoLor
         private void AudioDownClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
             string localPath = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + ChatRoomId + ".m4a";
+            if (e.Error != null || e.Cancelled)
+            {
+                GlobalMethods.LogError("下载音频文件失败，房间号是" + ChatRoomId);
+                return;
+            }
             File.Move(localPath + ".temp", localPath);
             bool isComplete = false;
 
@@ -994,6 +999,11 @@ namespace MelvoLor
         private void HwbDownClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
             string localPath = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + ChatRoomId + ".hwb";
+            if (e.Error != null || e.Cancelled)
+            {
+                GlobalMethods.LogError("下载白板文件失败，房间号是" + ChatRoomId);
+                return;
+            }
             File.Move(localPath + ".temp", localPath);
 
             bool isComplete = false;
@@ -2762,7 +2772,7 @@ namespace MelvoLor
                     InitCloudLesson(vipLessonDetailInfo);
                     break;
             }
-            RecordLengthTimer.Interval = new TimeSpan(1000);
+            RecordLengthTimer.Interval = TimeSpan.FromSeconds(1);
             RecordLengthTimer.Tick += RecordLengthTimer_Tick;
 
             SendMessageTimer.Interval = new TimeSpan(0, 0, 0, 0, 180);
