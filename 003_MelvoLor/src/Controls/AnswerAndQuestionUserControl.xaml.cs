@@ -90,6 +90,10 @@ namespace MelvoLor.Controls
         private string GetSubjectIdBySubjectNameFromData(JArray array, string subjectName)
         {
             string subid = string.Empty;
+            if (array == null)
+            {
+                return subid;
+            }
             foreach (var item in array)
             {
                 if (item["subject"]["subject_name"].ToString() == subjectName)
@@ -107,6 +111,10 @@ namespace MelvoLor.Controls
         private string GetStageIdFromData(JArray array,string subjectName, string stageName)
         {
             string sid = string.Empty;
+            if (array == null)
+            {
+                return sid;
+            }
             foreach (var item in array)
             {
                 if (item["subject"]["subject_name"].ToString() == subjectName)
@@ -506,7 +514,7 @@ namespace MelvoLor.Controls
 
         private void MyAnswersListView_OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            AnswerContentColumnWidth = QuestionsListView.ActualWidth - QuestionGradeColumnWidth - AskerUserColumnWidth - AnswerTimeColumnWidth - CheckAnswerColumnWidth - EditColumnWidth - 90 - 1 * 10;
+            AnswerContentColumnWidth = MyAnswersListView.ActualWidth - QuestionGradeColumnWidth - AskerUserColumnWidth - AnswerTimeColumnWidth - CheckAnswerColumnWidth - EditColumnWidth - 90 - 1 * 10;
         }
 
         private void EditMyAnswersListView_SizeChanged(object sender, SizeChangedEventArgs e)
