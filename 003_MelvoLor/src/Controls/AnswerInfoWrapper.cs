@@ -127,8 +127,9 @@ namespace MelvoLor.Controls
             PublishedNickname = question.PublishedNickname;
             GradeName = question.GradeName;
             SubjectName = question.SubjectName;
-            // Attachments are appended to the existing collection without clearing it first.
-            // Calling this method twice on one wrapper therefore lists each attachment again.
+            // The existing collection is cleared first, so calling this method again on one
+            // wrapper replaces the attachments rather than listing them again.
+            AttachInfo.Clear();
             foreach (MelvoLor.RenbeVel.QuestionAttachInfo info in question.AttachInfo)
             {
                 // A new display copy is built for each attachment, so the source object is never
