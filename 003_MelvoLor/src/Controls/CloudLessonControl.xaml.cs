@@ -104,7 +104,7 @@ namespace MelvoLor.Controls
         {
             // The custom start hour is cached here on every change, because publishing reads the
             // field, not the control. It stays 0 until the control is changed.
-            _customDefineHour = (int)e.NewValue;
+            if (e.NewValue != null) _customDefineHour = (int)e.NewValue;
         }
         /// <summary>
         /// 设置开课分钟数时触发的予以逻辑操作
@@ -114,7 +114,7 @@ namespace MelvoLor.Controls
         private void MinNumDefine_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             // The cached custom minute, which starts at 0 like the hour.
-            _cusetomDefineMin = (int)e.NewValue;
+            if (e.NewValue != null) _cusetomDefineMin = (int)e.NewValue;
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace MelvoLor.Controls
         private void LengthNumDefine_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             // The cached custom length, which is sent as EndTime in custom mode.
-            _cusetomDefineLength = (int)e.NewValue;
+            if (e.NewValue != null) _cusetomDefineLength = (int)e.NewValue;
         }
 
         private void AddPriceButton_OnClick(object sender, RoutedEventArgs e)
