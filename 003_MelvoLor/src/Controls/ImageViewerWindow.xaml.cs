@@ -44,6 +44,7 @@ namespace MelvoLor.Controls
         private bool _prevZoomRectSet;
 
         private static ImageViewerWindow _instance;
+        private static BitmapImage _pendingBitmap;
         private ImageData _imageData = new ImageData();
         private double _contentScale = 1;
         private double _contentOffsetX, _contentOffsetY;
@@ -67,11 +68,14 @@ namespace MelvoLor.Controls
             // The previous viewer is closed before the new one replaces it, so a second call never
             // leaves two viewers open.
             if (_instance != null) _instance.Close();
+            if (_pendingBitmap != null) _pendingBitmap.DownloadCompleted -= Bitmap_DownloadCompleted;
+            _pendingBitmap = null;
             _instance = new ImageViewerWindow();
             // While the bitmap is still downloading, its pixel size is not final. Sizing and
             // showing wait for DownloadCompleted.
             if (bitmap.IsDownloading)
             {
+                _pendingBitmap = bitmap;
                 bitmap.DownloadCompleted += Bitmap_DownloadCompleted;
             }
             else
@@ -423,13 +427,13 @@ namespace MelvoLor.Controls
                 {
                     System.Drawing.Imaging.BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bmp.Size), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                     // Source转换为Bitmap  
-                    source.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+                    new FormatConvertedBitmap(source, PixelFormats.Pbgra32, null, 0).CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
                     bmp.UnlockBits(data);
                     bmp.RotateFlip(RotateFlipType.Rotate90FlipNone);
                     _instance._imageData.ImageSource = ChangeBitmapToImageSource(bmp);
                     // A quarter turn swaps width and height.
-                    _instance._imageData.Height = source.Width;
-                    _instance._imageData.Width = source.Height;
+                    _instance._imageData.Height = source.PixelWidth;
+                    _instance._imageData.Width = source.PixelHeight;
                     // Recomputes ContentWidth and ContentHeight so the bound grids take the
                     // rotated size.
                     ExpandContent();
