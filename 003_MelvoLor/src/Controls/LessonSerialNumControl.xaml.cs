@@ -18,6 +18,23 @@ namespace MelvoLor.Controls
             HoorayClientViewModel.Instance.LessonListWrappers.CollectionChanged +=
                 LessonListWrappers_CollectionChanged;
             DataContextChanged += LessonNumber_DataContextChanged;
+            Loaded += LessonSerialNumControl_Loaded;
+            Unloaded += LessonSerialNumControl_Unloaded;
+        }
+
+        private void LessonSerialNumControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            HoorayClientViewModel.Instance.LessonListWrappers.CollectionChanged -=
+                LessonListWrappers_CollectionChanged;
+            HoorayClientViewModel.Instance.LessonListWrappers.CollectionChanged +=
+                LessonListWrappers_CollectionChanged;
+            UpdateNumberTextBlockText();
+        }
+
+        private void LessonSerialNumControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            HoorayClientViewModel.Instance.LessonListWrappers.CollectionChanged -=
+                LessonListWrappers_CollectionChanged;
         }
 
         private void LessonNumber_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
