@@ -71,7 +71,7 @@ namespace MelvoLor.Controls
                             {
                                 tmpItem.MicroLessonImageSource =
                                     RenbeVelExchange.Instance.GetImage(temp.VideoMiddleImage,
-                                        MicroLessonConfigs.VideoBigViewWidth, MicroLessonConfigs.VideoBigViewHeight,
+                                        MicroLessonConfigs.VideoMiddleViewWidth, MicroLessonConfigs.VideoMiddleViewHeight,
                                         Stretch.UniformToFill).Source;
                             }
                             break;
@@ -90,7 +90,7 @@ namespace MelvoLor.Controls
                             {
                                 tmpItem.MicroLessonImageSource =
                                     RenbeVelExchange.Instance.GetImage(temp.VideoSmallImage,
-                                        MicroLessonConfigs.VideoBigViewWidth, MicroLessonConfigs.VideoBigViewHeight,
+                                        MicroLessonConfigs.VideoSmallViewWidth, MicroLessonConfigs.VideoSmallViewHeight,
                                         Stretch.UniformToFill).Source;
                             }
                             break;
