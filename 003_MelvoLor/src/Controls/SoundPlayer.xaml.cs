@@ -26,10 +26,15 @@ namespace MelvoLor.Controls
         public SoundPlayer()
         {
             InitializeComponent();
-            // Each new instance adds a handler to the shared static element, and nothing removes
-            // it. When a clip ends, every player ever created stops its own animation, and the
-            // list of handlers only grows.
+            // Each instance adds a handler to the shared static element while it is loaded and
+            // removes it when unloaded. When a clip ends, every loaded player stops its own animation.
             _player.MediaEnded += _player_MediaEnded;
+            Loaded += (s, e) =>
+            {
+                _player.MediaEnded -= _player_MediaEnded;
+                _player.MediaEnded += _player_MediaEnded;
+            };
+            Unloaded += (s, e) => _player.MediaEnded -= _player_MediaEnded;
         }
 
         private void _player_MediaEnded(object sender, RoutedEventArgs e)
