@@ -214,6 +214,7 @@ namespace MelvoLor.Controls.UserControls
             catch (Exception ex)
             {
                 GlobalMethods.LogError("ImgBtnRecordMicroLesson", new object[] { ex });
+                Application.Current.MainWindow.Show();
             }
 
         }
