@@ -11,6 +11,8 @@ namespace MelvoLor.Controls
     /// </summary>
     public partial class VipEditingTimeLength
     {
+        private bool _isSyncingValue;
+
         /// <summary>
         /// Edits a slot's length in minutes; changing the length also moves the end time and resets
         /// the price.
@@ -47,7 +49,15 @@ namespace MelvoLor.Controls
             int minutes = (int)(endTime - beginTime).TotalMinutes;
             // This runs before the editing check so the numeric control always matches the current
             // times, whether or not it is visible.
-            LessonTimeLengthNumeric.Value = minutes;
+            _isSyncingValue = true;
+            try
+            {
+                LessonTimeLengthNumeric.Value = minutes;
+            }
+            finally
+            {
+                _isSyncingValue = false;
+            }
             if (vipLessonDetailInfoWrapper.IsEditing)
             {
                 LessonTimeLengthNumeric.Visibility = Visibility.Visible;
@@ -76,7 +86,7 @@ namespace MelvoLor.Controls
         private void DateTimePickerValueChanged(object sender, EventArgs e)
         {
             var vipLessonDetailInfoWrapper = DataContext as VipLessonDetailInfoWrapper;
-            if (vipLessonDetailInfoWrapper != null)
+            if (vipLessonDetailInfoWrapper != null && !_isSyncingValue)
             {
                 // The end is measured from the unchanged start, so only the end moves when the
                 // length changes.
