@@ -31,7 +31,7 @@ namespace MelvoLor.Controls.WhiteBoard
         private void AudioMediaElement_OnMediaOpened(object sender, RoutedEventArgs e)
         {
             //进度条滑动
-            ReplayProgressSlider.Maximum = AudioMediaElement.NaturalDuration.TimeSpan.TotalSeconds;
+            ReplayProgressSlider.Maximum = AudioMediaElement.NaturalDuration.HasTimeSpan ? AudioMediaElement.NaturalDuration.TimeSpan.TotalSeconds : 0;
             //获取音频长度
             _parent.AudioTimeSpan = AudioMediaElement.NaturalDuration.HasTimeSpan ? AudioMediaElement.NaturalDuration.TimeSpan : TimeSpan.Zero;
             // Stop then Play restarts the audio from the beginning once it has opened.
