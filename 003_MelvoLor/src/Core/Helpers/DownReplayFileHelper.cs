@@ -35,6 +35,8 @@ namespace MelvoLor.Core.Helpers
                 string audioLocalPath = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + ChatRoomId + ".m4a";
                 lock (_downLock)
                 {
+                    DownHwbCompleted = false;
+                    DownAudioCompleted = false;
                     if (File.Exists(hwbLocalPath))
                     {
                         DownHwbCompleted = true;
@@ -88,6 +90,10 @@ namespace MelvoLor.Core.Helpers
 
         private void AudioDownClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                return;
+            }
             string audioLocalPath = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + ChatRoomId + ".m4a";
             File.Move(audioLocalPath + ".temp", audioLocalPath);
             bool notify = false;
@@ -114,6 +120,10 @@ namespace MelvoLor.Core.Helpers
 
         private void HwbDownClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                return;
+            }
             string hwbLocalPath = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + ChatRoomId + ".hwb";
             File.Move(hwbLocalPath + ".temp", hwbLocalPath);
             bool notify = false;
