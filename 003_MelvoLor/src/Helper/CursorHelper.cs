@@ -105,9 +105,9 @@ namespace MelvoLor.Helper
 
                     int nDpiX = (int)propertyDpiX.GetValue(null, null);
                     int nDpiY = (int)propertyDpi.GetValue(null, null);
-                    // The four-parameter overload is called with null for its last two arguments;
-                    // the DPI values read above are not passed.
-                    result = method.Invoke(null, new object[] { shape, matrix, null, null }) as Cursor;
+                    // The four-parameter overload takes the DPI scales derived from the values read
+                    // above, relative to the standard 96 DPI.
+                    result = method.Invoke(null, new object[] { shape, matrix, nDpiX / 96.0, nDpiY / 96.0 }) as Cursor;
                 }
 
                 return result;
