@@ -102,13 +102,13 @@ namespace MelvoLor.Helper
 
                     }
                     //删除本地微课文件
-                    if (_isDeleteFile && !string.IsNullOrEmpty(_videoFilePath) && _videoFilePath.Contains(GlobalMethods.GetBinPath()))
+                    if (e.OK && _isDeleteFile && !string.IsNullOrEmpty(_videoFilePath) && _videoFilePath.Contains(GlobalMethods.GetBinPath()))
                     {
                         File.Delete(_videoFilePath);
                     }
 
                     //发布微课到服务器
-                    if (RenbeVelExchange.Instance.PostMicroLessonInfo(_currentUpLoadMicroLessonInfo)&&lessonName!=string.Empty)
+                    if (e.OK && RenbeVelExchange.Instance.PostMicroLessonInfo(_currentUpLoadMicroLessonInfo)&&lessonName!=string.Empty)
                     {        
                         //提示上传微课成功
                         GlobalMethods.ShowDialog(lessonName + " 微课上传成功！");
