@@ -48,7 +48,7 @@ namespace MelvoLor.Helper
 
         //图像采集 需要传入bitmap的数组的指针
         [DllImport("posamediaapi.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int MediaFileInputRgb32(IntPtr pMedia, [MarshalAs(UnmanagedType.LPArray)] IntPtr pBuffer, uint dwLen, uint dwWidth, uint dwHeight, uint dwTime);
+        public static extern int MediaFileInputRgb32(IntPtr pMedia, [MarshalAs(UnmanagedType.SysInt)] IntPtr pBuffer, uint dwLen, uint dwWidth, uint dwHeight, uint dwTime);
 
         //initialize the Media library
         [DllImport("posamediaapi.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -115,7 +115,7 @@ namespace MelvoLor.Helper
         /// 1280*720*4 = 3686400 bytes.
         /// </summary>
         [DllImport("posamediaapi.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int TeacherInputRgb32(IntPtr pMedia, [MarshalAs(UnmanagedType.LPArray)] IntPtr pBuffer, uint dwLen,
+        public static extern int TeacherInputRgb32(IntPtr pMedia, [MarshalAs(UnmanagedType.SysInt)] IntPtr pBuffer, uint dwLen,
                                 uint dwWidth, uint dwHeight, uint dwDstWidth, uint dwDstHeight, uint dwTime);
 
         /// <summary>
