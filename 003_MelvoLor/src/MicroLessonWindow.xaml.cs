@@ -33,6 +33,7 @@ namespace MelvoLor
         public IntPtr MediaPointer = IntPtr.Zero;
         //视频计时器
         private readonly Stopwatch _stopwatch = new Stopwatch();
+        private DispatcherTimer _timer;
 
         #endregion
 
@@ -303,12 +304,12 @@ namespace MelvoLor
 
             _stopwatch.Start();
             // Only refreshes the time label; the stopwatch, not this timer, holds the recorded
-            // duration. The timer is never stopped, so after a pause it keeps showing the frozen
-            // total.
-            DispatcherTimer timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromSeconds(0.2);
-            timer.Tick += Timer_Tick;
-            timer.Start();
+            // duration. The timer runs until the recording stops, so after a pause it keeps
+            // showing the frozen total.
+            _timer = new DispatcherTimer();
+            _timer.Interval = TimeSpan.FromSeconds(0.2);
+            _timer.Tick += Timer_Tick;
+            _timer.Start();
         }
 
         private void Timer_Tick(object sender, EventArgs e)
@@ -352,10 +353,12 @@ namespace MelvoLor
             ScreenRecordHelper.MediaFileDestroy(MediaPointer);
             RecordState = RecordState.Over;
             _stopwatch.Stop();
+            if (_timer != null) _timer.Stop();
         }
 
         private void MicroLessonWindow_Unloaded(object sender, RoutedEventArgs e)
         {
+            if (_timer != null) _timer.Stop();
         }
 
         private void MicroLessonWindow_Loaded(object sender, RoutedEventArgs e)
@@ -429,8 +432,8 @@ namespace MelvoLor
             GlobalMethods.LogInfo("点击结束录制按钮");
             try
             {
-                // Finishing is only accepted while actively recording, not while paused.
-                if (RecordState != RecordState.Recording) return;
+                // Finishing is accepted while recording or paused.
+                if (RecordState != RecordState.Recording && RecordState != RecordState.Pause) return;
                 if (string.IsNullOrEmpty(_videoFilePathString))
                 {
                     GlobalMethods.LogError("VideoFilePathString字段为空！");
