@@ -73,7 +73,7 @@ namespace Norvozo.Framework.Logger
             // level, method, message, stack slot, thread.
             string strBuilder = string.Empty;
             //获取当前时间
-            if ((AppenderType & AppenderType.DateTime) != AppenderType.DateTime)
+            if ((AppenderType & AppenderType.DateTime) == AppenderType.DateTime)
                 strBuilder += DateTime.Now.ToString(DateTimeFormat) + ",";
 
             //level
