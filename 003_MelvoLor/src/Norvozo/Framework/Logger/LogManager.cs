@@ -19,6 +19,7 @@ namespace Norvozo.Framework.Logger
     public static class LogManager
     {
         static bool _isUploading = false;
+        static string _uploadingFilePath;
         /// <summary>
         /// Logger的集合
         /// </summary>
@@ -191,7 +192,7 @@ namespace Norvozo.Framework.Logger
                 LogInfo logInfo = new LogInfo();
                 logInfo.log = sender;
                 logInfo.strMsg = msg;
-                lstLog.Enqueue(logInfo);
+                lock (lstLog) lstLog.Enqueue(logInfo);
             }
         }
 
@@ -205,7 +206,8 @@ namespace Norvozo.Framework.Logger
             {
                 while (isRunning && lstLog.Count > 0)
                 {
-                    LogInfo logInfo = lstLog.Dequeue();
+                    LogInfo logInfo;
+                    lock (lstLog) logInfo = lstLog.Dequeue();
                     try
                     {
                         //根据类型进行输出
@@ -267,6 +269,7 @@ namespace Norvozo.Framework.Logger
                         if (!_isUploading)
                         {
                             _isUploading = true;
+                            _uploadingFilePath = _filePathTemp;
                             Thread _thread = new Thread(PutLogFile);
                             _thread.SetApartmentState(ApartmentState.STA);
                             // The remote name is the local time with six fractional-second digits
@@ -318,7 +321,7 @@ namespace Norvozo.Framework.Logger
                 {
                     string _fileName = obj["key"].ToString();
                     string url = QiniuConfigs.PrefixLogURL + _fileName;
-                    string _filePath = Path.Combine(RootPath + "Default", "zennelia_temp.log");
+                    string _filePath = _uploadingFilePath;
                     // Removing the temp file lets the next oversized live file rotate.
                     if (File.Exists(_filePath))//发送完成后删除文件
                     {
@@ -333,11 +336,11 @@ namespace Norvozo.Framework.Logger
                         AppStartDateTime = GlobalMethods.AppStartTime.ToString("yyyy-MM-dd HH:mm:ss")
                     };
                     RenbeVelExchange.Instance.LogExcptionToNewServer(_newIogExceptionRequest);
-                    lock (_syncObject)
-                    {
-                        _isUploading = false;
-                    }
                 }
+            }
+            lock (_syncObject)
+            {
+                _isUploading = false;
             }
             // The handler is detached and the item removed from the upload list, whether or not
             // the upload succeeded.
