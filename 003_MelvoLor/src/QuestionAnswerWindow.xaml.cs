@@ -26,6 +26,7 @@ namespace MelvoLor
     {
         private RecordState _recordState = RecordState.NotBegin;
         private readonly Stopwatch _stopwatch = new Stopwatch();
+        private DispatcherTimer _recordTimer;
 
         public QuestionAnswerWindow(AnswerInfoWrapper questionInfo)
         {
@@ -212,6 +213,10 @@ namespace MelvoLor
         {
             try
             {
+                if (_recordTimer != null)
+                {
+                    _recordTimer.Stop();
+                }
             }
             catch (Exception ex)
             {
@@ -363,12 +368,11 @@ namespace MelvoLor
             ScreenRecordHelper.MediaFileStartRecording(MediaPointer, hMainWnd, (uint)titleHeight);
 
             _stopwatch.Start();
-            // This timer is local to the method and is never stopped here. It refreshes the
-            // elapsed-time label five times a second from the stopwatch, and keeps doing so after
-            // the stopwatch stops.
-            var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(0.2) };
-            timer.Tick += Timer_Tick;
-            timer.Start();
+            // This timer refreshes the elapsed-time label five times a second from the stopwatch
+            // until the recording stops or the window unloads.
+            _recordTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(0.2) };
+            _recordTimer.Tick += Timer_Tick;
+            _recordTimer.Start();
         }
 
         private void Timer_Tick(object sender, EventArgs e)
@@ -462,6 +466,10 @@ namespace MelvoLor
 
             RecordState = RecordState.Over;
             _stopwatch.Stop();
+            if (_recordTimer != null)
+            {
+                _recordTimer.Stop();
+            }
         }
 
         /// <summary>
