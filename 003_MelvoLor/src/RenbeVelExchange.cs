@@ -390,11 +390,11 @@ namespace MelvoLor
                         var serverResponse = JsonConvert.DeserializeObject<ServerResponse>(strResponse);
                         if (serverResponse.Code == 200)
                         {
-                            GlobalMethods.ShowDialog(@"没有绑定");
+                            GlobalMethods.ShowDialog(@"发送验证码成功");
                         }
                         else
                         {
-                            GlobalMethods.ShowDialog("已经绑定");
+                            GlobalMethods.ShowDialog("发送验证码失败。");
                         }
                     }
                     catch (Exception ex)
@@ -446,11 +446,11 @@ namespace MelvoLor
                         var serverResponse = JsonConvert.DeserializeObject<ServerResponse>(strResponse);
                         if (serverResponse.Code == 200)
                         {
-                            GlobalMethods.ShowDialog(@"没有绑定");
+                            GlobalMethods.ShowDialog(@"校验验证码成功");
                         }
                         else
                         {
-                            GlobalMethods.ShowDialog("已经绑定");
+                            GlobalMethods.ShowDialog("校验验证码失败。");
                         }
                     }
                     catch (Exception ex)
@@ -4295,7 +4295,7 @@ namespace MelvoLor
                 {
                     try
                     {
-                        var response = ((HttpWebResponse)request.GetResponse());
+                        var response = ((HttpWebResponse)request.EndGetResponse(ar));
 
                         var strResponse = DealWithHttpResponse(response);
                     }
@@ -5298,12 +5298,12 @@ namespace MelvoLor
         {
             // The room id arrives as object because the thread uses ParameterizedThreadStart.
             var result =  Instance.CallServerStartRecord(roomid.ToString());
-            // A failed attempt starts another thread that tries again at once. Attempts repeat,
-            // with no delay or limit, until the server reports success.
-            if (!result) //调用失败进行再次开始录制
+            // A failed attempt is retried on this same thread after waiting DefaultTimeout.
+            // Attempts repeat until the server reports success.
+            while (!result) //调用失败进行再次开始录制
             {
-                Thread t = new Thread(InternalStartRecord);
-                t.Start(roomid);
+                Thread.Sleep(DefaultTimeout);
+                result = Instance.CallServerStartRecord(roomid.ToString());
             }
         }
 
@@ -5356,12 +5356,12 @@ namespace MelvoLor
         private void InternalStopRecord(object roomid)
         {
             var result = Instance.CallServerStopRecord(roomid.ToString());
-            // As with recording start, attempts repeat on new threads until the server reports
-            // success.
-            if (!result) //调用失败进行再次结束录制
+            // As with recording start, attempts repeat on this thread after DefaultTimeout until
+            // the server reports success.
+            while (!result) //调用失败进行再次结束录制
             {
-                Thread t = new Thread(InternalStopRecord);
-                t.Start(roomid);
+                Thread.Sleep(DefaultTimeout);
+                result = Instance.CallServerStopRecord(roomid.ToString());
             }
         }
         public bool CallServerStopRecord(string roomid)
