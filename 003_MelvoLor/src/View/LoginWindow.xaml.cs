@@ -229,8 +229,7 @@ namespace MelvoLor.View
             {
                 // Compares dot-separated parts as integers from left to right and the first
                 // differing part decides. Example: "1.10.0" against "1.9.5" gives 10 > 9, so true;
-                // "1.2" against "1.2.1" runs out of local parts with no difference and also gives
-                // true.
+                // "1.2" against "1.2.1" treats the missing local part as 0 and gives false.
                 if (localVersion == serverVersion)
                 {
                     return true;
@@ -238,13 +237,13 @@ namespace MelvoLor.View
                 string[] local = localVersion.Split('.');
                 string[] server = serverVersion.Split('.');
 
-                // Walks the local parts only. A local version with more parts than the server's
-                // indexes past the server array; that throws, as does a non-numeric part, and both
-                // end in false, which brings up the upgrade prompt.
-                for (int i = 0; i < local.Length; i++)
+                // Walks the longer of the two part lists; a part missing on either side counts as
+                // 0. A non-numeric part throws and ends in false, which brings up the upgrade prompt.
+                int count = Math.Max(local.Length, server.Length);
+                for (int i = 0; i < count; i++)
                 {
-                    int lV = int.Parse(local[i]);
-                    int rV = int.Parse(server[i]);
+                    int lV = i < local.Length ? int.Parse(local[i]) : 0;
+                    int rV = i < server.Length ? int.Parse(server[i]) : 0;
 
                     if (lV > rV)
                     {
