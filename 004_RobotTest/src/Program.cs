@@ -63,8 +63,13 @@ namespace RobotTest
                 Thread thread = new Thread(new ThreadStart(ControlRobot));
                 thread.Start();
 
-                while (Console.ReadLine() == "q")
+                while (true)
                 {
+                    string line = Console.ReadLine();
+                    if (line != null && line != "q")
+                    {
+                        continue;
+                    }
                     Console.WriteLine("正在结束程序...");
                     timer.Stop();//暂停线程
                     Thread.Sleep(5000);
