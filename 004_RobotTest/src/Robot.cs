@@ -53,7 +53,8 @@ namespace RobotTest
             }
             catch (Exception)
             {
-
+                Process = null;
+                RobotState = RobotState.NotStart;
             }
         }
 
