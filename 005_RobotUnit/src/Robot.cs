@@ -82,7 +82,12 @@ namespace RobotUnit
                 else
                 {//云信连接失败，重新连接
                     Console.WriteLine("重新登录云信");
-                    NIM.ClientAPI.Login(Appkey, this.RobotInfo.UserId, this.RobotInfo.Token, new NIM.ClientAPI.LoginResultDelegate(HandleLoginResult));
+                    System.Threading.Thread retryThread = new System.Threading.Thread(() =>
+                    {
+                        System.Threading.Thread.Sleep(5000);
+                        NIM.ClientAPI.Login(Appkey, this.RobotInfo.UserId, this.RobotInfo.Token, new NIM.ClientAPI.LoginResultDelegate(HandleLoginResult));
+                    });
+                    retryThread.Start();
                 }
             }
 
