@@ -58,7 +58,7 @@ namespace MelvoLor
         /// <summary>
         /// The settings file in the bin folder.
         /// </summary>
-        public static string TorlaVexFilePath = Path.Combine(GlobalMethods.GetBinPath(), "Configs.bin");
+        public static string ConfigsFilePath = Path.Combine(GlobalMethods.GetBinPath(), "Configs.bin");
 
         public string CurrentUserName { get; set; }
 

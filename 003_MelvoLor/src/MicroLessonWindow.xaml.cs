@@ -285,15 +285,15 @@ namespace MelvoLor
 
             //Ready to Start
             string pendingFileName = DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".mp4";
-            if (string.IsNullOrEmpty(TorlaVex.Instance.SystemConfigs.VideoUserDefinedDirectory))
+            if (string.IsNullOrEmpty(Configs.Instance.SystemConfigs.VideoUserDefinedDirectory))
             {
                 // The file name is timestamped to the second, so two starts within the same second
                 // would share a name.
-                _videoFilePathString = GlobalMethods.GetBinPath() + TorlaVex.Instance.SystemConfigs.VideoDefaultDirectory + "\\" + pendingFileName;
+                _videoFilePathString = GlobalMethods.GetBinPath() + Configs.Instance.SystemConfigs.VideoDefaultDirectory + "\\" + pendingFileName;
             }
             else
             {
-                _videoFilePathString = TorlaVex.Instance.SystemConfigs.VideoUserDefinedDirectory + "\\" + pendingFileName;
+                _videoFilePathString = Configs.Instance.SystemConfigs.VideoUserDefinedDirectory + "\\" + pendingFileName;
             }
             var pHost = new WindowInteropHelper(this).Handle;
             double titleHeight = TitleRow.Height.Value;

@@ -349,13 +349,13 @@ namespace MelvoLor
             // File names are timestamps with one-second resolution. Two recordings started in the
             // same second would get the same path.
             string filename = DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".mp4";
-            if (string.IsNullOrEmpty(TorlaVex.Instance.SystemConfigs.VideoUserDefinedDirectory))
+            if (string.IsNullOrEmpty(Configs.Instance.SystemConfigs.VideoUserDefinedDirectory))
             {
-                VideoFilePathString = GlobalMethods.GetBinPath() + TorlaVex.Instance.SystemConfigs.VideoDefaultDirectory + @"\" + filename;
+                VideoFilePathString = GlobalMethods.GetBinPath() + Configs.Instance.SystemConfigs.VideoDefaultDirectory + @"\" + filename;
             }
             else
             {
-                VideoFilePathString = TorlaVex.Instance.SystemConfigs.VideoUserDefinedDirectory + @"\" + filename;
+                VideoFilePathString = Configs.Instance.SystemConfigs.VideoUserDefinedDirectory + @"\" + filename;
             }
 
             IntPtr hMainWnd = new WindowInteropHelper(this).Handle;

@@ -241,7 +241,7 @@ namespace MelvoLor
                             {
                                 // The office selection is cleared before every answer window
                                 // opens.
-                                TorlaVex.Instance.SystemConfigs.CurrentOfficeSelect = "";
+                                Configs.Instance.SystemConfigs.CurrentOfficeSelect = "";
                                 var answerWindow = new QuestionAnswerWindow(LocalAnswerInfo);
                                 answerWindow.Owner = Application.Current.MainWindow;
                                 // The main window is hidden while the modal answer window runs and
@@ -270,7 +270,7 @@ namespace MelvoLor
                     // An answer already in progress skips the server claim and reopens the answer
                     // window directly.
                     case QuestionState.QuestionSolving:
-                        TorlaVex.Instance.SystemConfigs.CurrentOfficeSelect = "";
+                        Configs.Instance.SystemConfigs.CurrentOfficeSelect = "";
                         var aw = new QuestionAnswerWindow(LocalAnswerInfo);
                         aw.Owner = Application.Current.MainWindow;
                         Application.Current.MainWindow.Hide();

@@ -12,8 +12,8 @@ namespace MelvoLor.Tests
     {
         public LoginTests()
         {
-            SystemConfigs.TorlaVexFilePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Configs.bin");
-            TorlaVex.Instance = new TorlaVex();
+            SystemConfigs.ConfigsFilePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Configs.bin");
+            Configs.Instance = new Configs();
         }
 
         private static LoginResult LoginAs(string name, string password, bool autoLogin)
@@ -49,7 +49,7 @@ namespace MelvoLor.Tests
             Assert.Equal(LoginResult.Ok, LoginAs("student", "student123", true));
 
             Assert.Equal("1", UserManager.Instance.CurrentUserDetailInfo.GroupId);
-            var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
+            var saved = (Configs)new Configs().Load(SystemConfigs.ConfigsFilePath);
             Assert.Equal("student", saved.SystemConfigs.CurrentUserName);
             Assert.True(saved.LoginAdminCinfigs["student"].IsAutoLogin);
             Assert.Equal("student123", saved.LoginAdminCinfigs["student"].Password);
@@ -61,7 +61,7 @@ namespace MelvoLor.Tests
             Assert.Equal(LoginResult.Ok, LoginAs("teacher", "teacher123", false));
 
             Assert.NotEmpty(HoorayClientViewModel.Instance.VerifySubjectData);
-            var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
+            var saved = (Configs)new Configs().Load(SystemConfigs.ConfigsFilePath);
             Assert.Null(saved.LoginAdminCinfigs["teacher"].Password);
         }
 
@@ -70,7 +70,7 @@ namespace MelvoLor.Tests
         {
             Assert.Equal(LoginResult.Failed, LoginAs("student", "wrong", true));
 
-            Assert.False(File.Exists(SystemConfigs.TorlaVexFilePath));
+            Assert.False(File.Exists(SystemConfigs.ConfigsFilePath));
         }
 
         [Fact]
@@ -80,20 +80,20 @@ namespace MelvoLor.Tests
 
             // What the settings menu's logout does before it restarts the program.
             RenbeVelExchange.Instance.Logout();
-            TorlaVex.Instance.LoginAdminCinfigs["teacher"].IsAutoLogin = false;
-            TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+            Configs.Instance.LoginAdminCinfigs["teacher"].IsAutoLogin = false;
+            Configs.Instance.Save(SystemConfigs.ConfigsFilePath);
 
             Assert.Null(RenbeVelExchange.Instance.GetCurrentUserDetailInfo());
-            var saved = (TorlaVex)new TorlaVex().Load(SystemConfigs.TorlaVexFilePath);
+            var saved = (Configs)new Configs().Load(SystemConfigs.ConfigsFilePath);
             Assert.False(saved.LoginAdminCinfigs["teacher"].IsAutoLogin);
         }
 
         [Fact]
         public void Load_OfAMissingFile_GivesTheDefaults()
         {
-            var loaded = (TorlaVex)TorlaVex.Instance.Load(SystemConfigs.TorlaVexFilePath);
+            var loaded = (Configs)Configs.Instance.Load(SystemConfigs.ConfigsFilePath);
 
-            Assert.Same(TorlaVex.Instance, loaded);
+            Assert.Same(Configs.Instance, loaded);
             Assert.Equal(@"\UserData\Videos", loaded.SystemConfigs.VideoDefaultDirectory);
         }
     }

@@ -350,7 +350,7 @@ namespace MelvoLor.Controls
                         {
                             if (response.Code == 200)
                             {
-                                TorlaVex.Instance.SystemConfigs
+                                Configs.Instance.SystemConfigs
                                     .CurrentOfficeSelect = "";
                                 QuestionAnswerWindow win = new QuestionAnswerWindow(answer);
                                 // The main window is hidden while the answer window is open

@@ -119,12 +119,12 @@ namespace MelvoLor.Controls
         {
             List<System.IO.FileInfo> mp4FileList = new List<System.IO.FileInfo>();
 
-            string filePath = TorlaVex.Instance.SystemConfigs.VideoUserDefinedDirectory;
+            string filePath = Configs.Instance.SystemConfigs.VideoUserDefinedDirectory;
 
             if (string.IsNullOrEmpty(filePath) || !Directory.Exists(filePath))
             {
                 string binFilePath = MelvoLor.GlobalMethods.GetBinPath();
-                filePath = binFilePath + TorlaVex.Instance.SystemConfigs.VideoDefaultDirectory;
+                filePath = binFilePath + Configs.Instance.SystemConfigs.VideoDefaultDirectory;
             }
 
             if (!Directory.Exists(filePath))

@@ -99,7 +99,7 @@ namespace MelvoLor.Controls
                     case QuestionState.QuestionSolving:
                         // The office selection is cleared before opening the answer window, so
                         // each session starts without one.
-                        TorlaVex.Instance.SystemConfigs.CurrentOfficeSelect = "";
+                        Configs.Instance.SystemConfigs.CurrentOfficeSelect = "";
                         var window = new QuestionAnswerWindow(answerInfoWrapper);
                         // The main window is hidden while the modal answer window is open and
                         // shown again after it closes; if ShowDialog throws, the main window stays

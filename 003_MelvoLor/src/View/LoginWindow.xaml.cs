@@ -37,8 +37,8 @@ namespace MelvoLor.View
 
             // Load returns a base type, so the result is cast and replaces the singleton;
             // everything later reads settings from this instance.
-            TorlaVex.Instance =
-                (TorlaVex)(TorlaVex.Instance.Load(SystemConfigs.TorlaVexFilePath));
+            Configs.Instance =
+                (Configs)(Configs.Instance.Load(SystemConfigs.ConfigsFilePath));
 
             #endregion
 
@@ -140,9 +140,9 @@ namespace MelvoLor.View
         {
             // The last user name is filled in only when saved login configs exist; otherwise the
             // box stays empty.
-            if (TorlaVex.Instance.LoginAdminCinfigs != null && TorlaVex.Instance.LoginAdminCinfigs.Count > 0)
+            if (Configs.Instance.LoginAdminCinfigs != null && Configs.Instance.LoginAdminCinfigs.Count > 0)
             {
-                string currentUserName = TorlaVex.Instance.SystemConfigs.CurrentUserName;
+                string currentUserName = Configs.Instance.SystemConfigs.CurrentUserName;
                 if (!string.IsNullOrEmpty(currentUserName))
                 {
                     try

@@ -21,16 +21,16 @@ namespace MelvoLor.ViewModel
         private bool _isLoginEnabled = true;
 
         /// <summary>
-        /// Reads the saved accounts, so TorlaVex must be loaded before the first use.
+        /// Reads the saved accounts, so Configs must be loaded before the first use.
         /// </summary>
         private LoginViewModel()
         {
             SavedUsers = new ObservableCollection<UserLoginConfigViewModel>();
-            foreach (LoginAdiminConfigs configs in TorlaVex.Instance.LoginAdminCinfigs.Values)
+            foreach (LoginAdiminConfigs configs in Configs.Instance.LoginAdminCinfigs.Values)
             {
                 SavedUsers.Add(new UserLoginConfigViewModel(configs));
             }
-            string currentUserName = TorlaVex.Instance.SystemConfigs.CurrentUserName;
+            string currentUserName = Configs.Instance.SystemConfigs.CurrentUserName;
             foreach (UserLoginConfigViewModel user in SavedUsers)
             {
                 if (user.UserName == currentUserName)
@@ -183,9 +183,9 @@ namespace MelvoLor.ViewModel
 
         private void SaveUser(UserLoginConfigViewModel user)
         {
-            TorlaVex.Instance.LoginAdminCinfigs[user.UserName] = user.ToConfigs();
-            TorlaVex.Instance.SystemConfigs.CurrentUserName = user.UserName;
-            TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+            Configs.Instance.LoginAdminCinfigs[user.UserName] = user.ToConfigs();
+            Configs.Instance.SystemConfigs.CurrentUserName = user.UserName;
+            Configs.Instance.Save(SystemConfigs.ConfigsFilePath);
         }
     }
 }

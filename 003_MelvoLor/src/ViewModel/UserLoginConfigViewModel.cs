@@ -65,7 +65,7 @@ namespace MelvoLor.ViewModel
         }
 
         /// <summary>
-        /// What is kept in TorlaVex for this account; the password only when it is remembered.
+        /// What is kept in Configs for this account; the password only when it is remembered.
         /// </summary>
         public LoginAdiminConfigs ToConfigs()
         {

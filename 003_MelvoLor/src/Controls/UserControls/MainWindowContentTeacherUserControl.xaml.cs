@@ -148,9 +148,9 @@ namespace MelvoLor.Controls.UserControls
 
                 // Auto-login is turned off for this user before the configuration is saved, so the
                 // saved file no longer asks for automatic login.
-                if (loginedUser != null && TorlaVex.Instance.LoginAdminCinfigs.ContainsKey(loginedUser.Username))
+                if (loginedUser != null && Configs.Instance.LoginAdminCinfigs.ContainsKey(loginedUser.Username))
                 {
-                    var loginAdiminConfigs = TorlaVex.Instance.LoginAdminCinfigs[loginedUser.Username];
+                    var loginAdiminConfigs = Configs.Instance.LoginAdminCinfigs[loginedUser.Username];
                     loginAdiminConfigs.IsAutoLogin = false;
                 }
 
@@ -161,7 +161,7 @@ namespace MelvoLor.Controls.UserControls
 
 
                 // 保存配置信息到文件夹
-                TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+                Configs.Instance.Save(SystemConfigs.ConfigsFilePath);
 
                 GlobalMethods.LogInfo("用户{0}保存当前设置", loginedUser.Username);
 
@@ -202,7 +202,7 @@ namespace MelvoLor.Controls.UserControls
                 GlobalMethods.LogInfo("用户{0}进入制作微课界面", UserManager.Instance.CurrentUserDetailInfo.Username);
 
                 // The Office selection is reset to empty before each micro-lesson window opens.
-                TorlaVex.Instance.SystemConfigs.CurrentOfficeSelect = "";
+                Configs.Instance.SystemConfigs.CurrentOfficeSelect = "";
                 MicroLessonWindow microLessonWindow = new MicroLessonWindow();
                 microLessonWindow.Owner = Application.Current.MainWindow;
                 // The main window stays hidden while the modal micro-lesson window is open. It is

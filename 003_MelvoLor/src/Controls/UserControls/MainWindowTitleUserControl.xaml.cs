@@ -62,7 +62,7 @@ namespace MelvoLor.Controls.UserControls
                 // shutdown.
                 ClientAPI.Logout(NIMLogoutType.kNIMLogoutAppExit, HandleLogoutResult);
 
-                TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+                Configs.Instance.Save(SystemConfigs.ConfigsFilePath);
                 Environment.Exit(0);
             }
 

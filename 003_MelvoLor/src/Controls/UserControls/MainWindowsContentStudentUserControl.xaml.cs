@@ -100,9 +100,9 @@ namespace MelvoLor.Controls.UserControls
 
                 // Auto-login is turned off for this user so the configuration saved next no longer
                 // asks for automatic login.
-                if (loginedUser != null && TorlaVex.Instance.LoginAdminCinfigs.ContainsKey(loginedUser.Username))
+                if (loginedUser != null && Configs.Instance.LoginAdminCinfigs.ContainsKey(loginedUser.Username))
                 {
-                    var loginAdiminConfigs = TorlaVex.Instance.LoginAdminCinfigs[loginedUser.Username];
+                    var loginAdiminConfigs = Configs.Instance.LoginAdminCinfigs[loginedUser.Username];
                     loginAdiminConfigs.IsAutoLogin = false;
                 }
 
@@ -113,7 +113,7 @@ namespace MelvoLor.Controls.UserControls
 
 
                 // Saved before Shutdown so the auto-login change reaches the file.
-                TorlaVex.Instance.Save(SystemConfigs.TorlaVexFilePath);
+                Configs.Instance.Save(SystemConfigs.ConfigsFilePath);
 
 
                 Application.Current.Shutdown();

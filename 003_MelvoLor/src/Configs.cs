@@ -7,9 +7,9 @@ namespace MelvoLor
     /// Only members marked JsonProperty go into the JSON.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class TorlaVex : ConfigureBase
+    public class Configs : ConfigureBase
     {
-        private static TorlaVex _instance;
+        private static Configs _instance;
         private SystemConfigs _systemConfigs = new SystemConfigs();
         private SerializableDictionary<string, LoginAdiminConfigs> _loginAdminCinfigs = new SerializableDictionary<string, LoginAdiminConfigs>();
 
@@ -31,20 +31,20 @@ namespace MelvoLor
         /// <summary>
         /// Created on first read unless a loaded instance was assigned first.
         /// </summary>
-        public static TorlaVex Instance
+        public static Configs Instance
         {
             get
             {
                 if (_instance == null)
                 {
-                    _instance = new TorlaVex();
+                    _instance = new Configs();
                 }
                 return _instance;
             }
             set { _instance = value; }
         }
 
-        public TorlaVex()
+        public Configs()
         {
             Type = this.GetType();
         }
