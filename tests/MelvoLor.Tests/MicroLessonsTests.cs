@@ -69,7 +69,7 @@ namespace MelvoLor.Tests
             string video = Path.GetTempFileName();
             File.WriteAllBytes(video, new byte[5000]);
             string fileName = Guid.NewGuid() + ".mp4";
-            var upload = new BrireVel();
+            var upload = new QiniuUpload();
             Qiniu.RPC.CallRet finished = null;
             upload.Put.PutFinished += (s, e) => finished = e;
 

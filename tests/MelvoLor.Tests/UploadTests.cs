@@ -21,7 +21,7 @@ namespace MelvoLor.Tests
         {
             string local = Path.GetTempFileName();
             File.WriteAllBytes(local, new byte[10]);
-            var qiniu = new BrireVel();
+            var qiniu = new QiniuUpload();
             int progress = 0;
             Qiniu.RPC.CallRet finished = null;
             qiniu.Extra.Notify += (s, e) => progress += e.BlkSize;
@@ -46,7 +46,7 @@ namespace MelvoLor.Tests
         [Fact]
         public void PutFile_OfAMissingFile_FinishesNotOk()
         {
-            var qiniu = new BrireVel();
+            var qiniu = new QiniuUpload();
             bool error = false;
             qiniu.Extra.NotifyErr += (s, e) => error = true;
 

@@ -88,7 +88,7 @@ namespace MelvoLor.Helper
                     {
                         if (UploadManagerViewModel.Instance.PutQiniuMap.ContainsKey(resumablePut))
                         {
-                            BrireVel qiniu = UploadManagerViewModel.Instance.PutQiniuMap[resumablePut];
+                            QiniuUpload qiniu = UploadManagerViewModel.Instance.PutQiniuMap[resumablePut];
                             //微课发布信息在类中已经记录
                             lessonName = qiniu.LessonName;
                             // Handlers are detached before the item is removed, so a removed item
@@ -144,7 +144,7 @@ namespace MelvoLor.Helper
                 {
                     if (UploadManagerViewModel.Instance.ExtraQiniuMap.ContainsKey(extra))
                     {
-                        BrireVel qiniu = UploadManagerViewModel.Instance.ExtraQiniuMap[extra];
+                        QiniuUpload qiniu = UploadManagerViewModel.Instance.ExtraQiniuMap[extra];
                         //总进度为每个数据块的大小和
                         UploadManagerViewModel.Instance.ExtraQiniuMap[extra].FileStreamProgressLength+=e.BlkSize;                  
                     }

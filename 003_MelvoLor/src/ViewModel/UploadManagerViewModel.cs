@@ -13,16 +13,16 @@ namespace MelvoLor.ViewModel
 {
     public class UploadManagerViewModel : ObservableObject
     {
-        private readonly ObservableCollection<BrireVel> _qiniuList = new ObservableCollection<BrireVel>();
+        private readonly ObservableCollection<QiniuUpload> _qiniuList = new ObservableCollection<QiniuUpload>();
 
-        public Dictionary<ResumablePut,BrireVel> PutQiniuMap = new Dictionary<ResumablePut, BrireVel>();
-        public Dictionary<ResumablePutExtra,BrireVel> ExtraQiniuMap = new Dictionary<ResumablePutExtra, BrireVel>();
+        public Dictionary<ResumablePut,QiniuUpload> PutQiniuMap = new Dictionary<ResumablePut, QiniuUpload>();
+        public Dictionary<ResumablePutExtra,QiniuUpload> ExtraQiniuMap = new Dictionary<ResumablePutExtra, QiniuUpload>();
 
         private static UploadManagerViewModel _instance= new UploadManagerViewModel();
         private UploadManagerViewModel()
         {
         }
-        public ObservableCollection<BrireVel> QiniuList
+        public ObservableCollection<QiniuUpload> QiniuList
         {
             get
             {
@@ -41,9 +41,9 @@ namespace MelvoLor.ViewModel
             }
         }
 
-        public BrireVel UploadFile(string bucket,string localFile,string key,EventHandler<PutNotifyEvent> extraNotify,EventHandler<PutNotifyErrorEvent>extraNotifyErr,string LessonName,EventHandler<CallRet> putFinished)
+        public QiniuUpload UploadFile(string bucket,string localFile,string key,EventHandler<PutNotifyEvent> extraNotify,EventHandler<PutNotifyErrorEvent>extraNotifyErr,string LessonName,EventHandler<CallRet> putFinished)
         {
-            BrireVel qiniu=new BrireVel();
+            QiniuUpload qiniu=new QiniuUpload();
             // The work is queued on the UI dispatcher, so the list, both maps and the thread start
             // all run on the UI thread. The returned object is not yet in the list or maps when
             // this method returns.
@@ -80,7 +80,7 @@ namespace MelvoLor.ViewModel
             // Any other argument shape is ignored, and no upload starts.
             if (paras != null && paras.Length == 4)
             {
-                BrireVel qiniu = paras[0] as BrireVel;
+                QiniuUpload qiniu = paras[0] as QiniuUpload;
                 string bucket = paras[1] as string;
                 string localFile = paras[2] as string;
                 string key = paras[3] as string;
@@ -92,7 +92,7 @@ namespace MelvoLor.ViewModel
         /// This overload does no lookup. List and Dictionary Remove return false rather than throw
         /// when the item is absent.
         /// </summary>
-        public void RemoveItem(BrireVel item)
+        public void RemoveItem(QiniuUpload item)
         {
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
@@ -111,7 +111,7 @@ namespace MelvoLor.ViewModel
             {
                 if (Instance.PutQiniuMap.ContainsKey(put))
                 {
-                    BrireVel qiniu = Instance.PutQiniuMap[put];
+                    QiniuUpload qiniu = Instance.PutQiniuMap[put];
                     Instance.QiniuList.Remove(qiniu);
                     Instance.ExtraQiniuMap.Remove(qiniu.Extra);
                     Instance.PutQiniuMap.Remove(qiniu.Put);    
@@ -125,7 +125,7 @@ namespace MelvoLor.ViewModel
             {
                 if (Instance.ExtraQiniuMap.ContainsKey(extra))
                 {
-                    BrireVel qiniu = Instance.ExtraQiniuMap[extra];
+                    QiniuUpload qiniu = Instance.ExtraQiniuMap[extra];
                     Instance.QiniuList.Remove(qiniu);
                     Instance.PutQiniuMap.Remove(qiniu.Put);
                     Instance.ExtraQiniuMap.Remove(qiniu.Extra);

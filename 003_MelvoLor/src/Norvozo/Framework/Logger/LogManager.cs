@@ -348,8 +348,8 @@ namespace Norvozo.Framework.Logger
             {
                 if (UploadManagerViewModel.Instance.PutQiniuMap.ContainsKey(put))
                 {
-                    BrireVel _put = UploadManagerViewModel.Instance.PutQiniuMap[put];
-                    _put.Put.PutFinished -= PutLogFileFinished;
+                    QiniuUpload qiniu = UploadManagerViewModel.Instance.PutQiniuMap[put];
+                    qiniu.Put.PutFinished -= PutLogFileFinished;
                     UploadManagerViewModel.Instance.RemoveItem(put);
                 }
             }

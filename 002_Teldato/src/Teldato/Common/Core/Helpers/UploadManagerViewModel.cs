@@ -14,21 +14,21 @@ namespace Teldato.Common.Core.Helpers
 {
     public class UploadManagerViewModel : ObservableObject
     {
-        private readonly ObservableCollection<BrireVel> _qiniuList = new ObservableCollection<BrireVel>();
+        private readonly ObservableCollection<QiniuUpload> _qiniuList = new ObservableCollection<QiniuUpload>();
 
         /// <summary>
         /// Maps each SDK object back to its list entry, so an entry can be found and removed from
         /// its Put or its Extra.
         /// </summary>
-        public Dictionary<ResumablePut, BrireVel> PutQiniuMap = new Dictionary<ResumablePut, BrireVel>();
+        public Dictionary<ResumablePut, QiniuUpload> PutQiniuMap = new Dictionary<ResumablePut, QiniuUpload>();
 
-        public Dictionary<ResumablePutExtra, BrireVel> ExtraQiniuMap = new Dictionary<ResumablePutExtra, BrireVel>();
+        public Dictionary<ResumablePutExtra, QiniuUpload> ExtraQiniuMap = new Dictionary<ResumablePutExtra, QiniuUpload>();
 
         private UploadManagerViewModel()
         {
         }
 
-        public ObservableCollection<BrireVel> QiniuList
+        public ObservableCollection<QiniuUpload> QiniuList
         {
             get { return _qiniuList; }
         }
@@ -45,9 +45,9 @@ namespace Teldato.Common.Core.Helpers
             }
         }
 
-        public BrireVel UploadFile(string bucket, string localFile, string key, EventHandler<PutNotifyEvent> extraNotify, EventHandler<PutNotifyErrorEvent> extraNotifyErr, string LessonName, EventHandler<CallRet> putFinished)
+        public QiniuUpload UploadFile(string bucket, string localFile, string key, EventHandler<PutNotifyEvent> extraNotify, EventHandler<PutNotifyErrorEvent> extraNotifyErr, string LessonName, EventHandler<CallRet> putFinished)
         {
-            BrireVel qiniu = new BrireVel();
+            QiniuUpload qiniu = new QiniuUpload();
             // Setup runs later on the UI dispatcher, so the entry returned below has no length,
             // handlers or list slot yet, and a failure opening the file is raised on the
             // dispatcher, not to the caller.
@@ -81,9 +81,9 @@ namespace Teldato.Common.Core.Helpers
             return qiniu;
         }
 
-        public BrireVel UploadFileWithToken(string upToken,string localFile, string key, EventHandler<PutNotifyEvent> extraNotify, EventHandler<PutNotifyErrorEvent> extraNotifyErr, string LessonName, EventHandler<CallRet> putFinished)
+        public QiniuUpload UploadFileWithToken(string upToken,string localFile, string key, EventHandler<PutNotifyEvent> extraNotify, EventHandler<PutNotifyErrorEvent> extraNotifyErr, string LessonName, EventHandler<CallRet> putFinished)
         {
-            BrireVel qiniu = new BrireVel();
+            QiniuUpload qiniu = new QiniuUpload();
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(
                () =>
                    {
@@ -118,7 +118,7 @@ namespace Teldato.Common.Core.Helpers
             // Any other payload is ignored and nothing is uploaded.
             if (msgs != null && msgs.Length == 4)
             {
-                BrireVel qiniu = msgs[0] as BrireVel;
+                QiniuUpload qiniu = msgs[0] as QiniuUpload;
                 string bucket = msgs[1] as string;
                 string localFile = msgs[2] as string;
                 string key = msgs[3] as string;
@@ -131,7 +131,7 @@ namespace Teldato.Common.Core.Helpers
             object[] msgs = obj as object[];
             if (msgs != null && msgs.Length == 4)
             {
-                BrireVel qiniu = msgs[0] as BrireVel;
+                QiniuUpload qiniu = msgs[0] as QiniuUpload;
                 string upToken = msgs[1] as string;
                 string localFile = msgs[2] as string;
                 string key = msgs[3] as string;
@@ -143,7 +143,7 @@ namespace Teldato.Common.Core.Helpers
         /// Queued on the dispatcher, so it runs after setup queued earlier at the same priority. It
         /// only drops the entry from the list and maps.
         /// </summary>
-        public void RemoveItem(BrireVel item)
+        public void RemoveItem(QiniuUpload item)
         {
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(
                () =>
@@ -163,7 +163,7 @@ namespace Teldato.Common.Core.Helpers
                    // The guard makes a second removal for the same upload a no-op.
                    if (Instance.PutQiniuMap.ContainsKey(put))
                    {
-                       BrireVel item = Instance.PutQiniuMap[put];
+                       QiniuUpload item = Instance.PutQiniuMap[put];
                        Instance.QiniuList.Remove(item);
                        Instance.ExtraQiniuMap.Remove(item.Extra);
                        Instance.PutQiniuMap.Remove(item.Put);
@@ -180,7 +180,7 @@ namespace Teldato.Common.Core.Helpers
                {
                    if (Instance.ExtraQiniuMap.ContainsKey(extra))
                    {
-                       BrireVel item = Instance.ExtraQiniuMap[extra];
+                       QiniuUpload item = Instance.ExtraQiniuMap[extra];
                        Instance.QiniuList.Remove(item);
                        Instance.PutQiniuMap.Remove(item.Put);
                        Instance.ExtraQiniuMap.Remove(item.Extra);

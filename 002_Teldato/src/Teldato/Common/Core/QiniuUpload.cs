@@ -14,9 +14,9 @@ namespace Teldato.Common.Core
     /// The constructor writes the keys into the library's global Config. Set AccessKey and
     /// SecretKey before constructing, since every instance overwrites the shared settings.
     /// </summary>
-    public class BrireVel : ObservableObject
+    public class QiniuUpload : ObservableObject
     {
-        public BrireVel()
+        public QiniuUpload()
         {
             Config.ACCESS_KEY = AccessKey;
             Config.SECRET_KEY = SecretKey;
