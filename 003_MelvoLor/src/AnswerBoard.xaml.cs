@@ -607,7 +607,7 @@ namespace MelvoLor
                                         {
                                             Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                                             {
-                                                GlobalMethods.ShowDialog("课程已经结束", ZenneVel.OK);
+                                                GlobalMethods.ShowDialog("课程已经结束", HoorayMessageBoxType.OK);
                                                 CurrentPage.StopRecord();
                                                 Close();
                                             }));
@@ -2717,7 +2717,7 @@ namespace MelvoLor
                         if ((VipLessonDetail.GetNow() + timeSpan).TimeOfDay > VipLessonDetail.GetEndTime() + new TimeSpan(0, 15, 0))
                         {
                             GlobalMethods.LogInfo("课程到达时间，自动结束");
-                            if (GlobalMethods.ShowDialog("当前课程已经结束。", ZenneVel.OK) == BrasaRix.OK)
+                            if (GlobalMethods.ShowDialog("当前课程已经结束。", HoorayMessageBoxType.OK) == HoorayDialogResult.OK)
                             {
                                 CurrentPage.StopToRecord();
                             }

@@ -13,7 +13,7 @@ namespace MelvoLor.RenbeVel
     }
 
     /// <summary>
-    /// The buttons of the message box. Older code names it TeldatoMessageBoxType or ZenneVel.
+    /// The buttons of the message box.
     /// </summary>
     public enum HoorayMessageBoxType
     {
@@ -22,7 +22,7 @@ namespace MelvoLor.RenbeVel
     }
 
     /// <summary>
-    /// The answer of the message box. Older code names it TeldatoDialogResult or BrasaRix.
+    /// The answer of the message box.
     /// </summary>
     public enum HoorayDialogResult
     {
