@@ -169,8 +169,8 @@ namespace MelvoLor.Controls
             // string is rejected outright.
             if (e.DataObject.GetDataPresent(typeof(String)))
             {
-                var atring = (String)e.DataObject.GetData(typeof(String));
-                if (!IsNumberic(atring))
+                var pastedText = (String)e.DataObject.GetData(typeof(String));
+                if (!IsNumberic(pastedText))
                 {
                     e.CancelCommand();
                 }

@@ -34,9 +34,9 @@ namespace MelvoLor.Controls
 
         private void PublishMicroLessonButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var aa = CheckAllInput();
+            var isInputValid = CheckAllInput();
             // When any check fails, the error panels already show why, so nothing else happens.
-            if (!aa)
+            if (!isInputValid)
             {
                 
             }
@@ -62,9 +62,9 @@ namespace MelvoLor.Controls
             }
             else
             {
-                var _Price = 0;
-                var aaa = int.TryParse(PriceTextBox.Text, out _Price);
-                if (!aaa)
+                var price = 0;
+                var isPriceValid = int.TryParse(PriceTextBox.Text, out price);
+                if (!isPriceValid)
                 {
                     GlobalMethods.ShowDialog("请输入价格！");
                 }
@@ -73,7 +73,7 @@ namespace MelvoLor.Controls
                     var parentWindow = Window.GetWindow(this);
                     var helper = new PublishMicroLessonHelper();
                     helper.PublishMicroLesson(parentWindow, TextBlockFilePath.Text.Trim(), TextBoxMicroLessonName.Text.Trim(),
-                        ComboBoxMicroLessonGrades.Text, ComboBoxMicroLessonSubjects.Text, TextBoxMicroLessonContent.Text.Trim(),_Price, true, false);
+                        ComboBoxMicroLessonGrades.Text, ComboBoxMicroLessonSubjects.Text, TextBoxMicroLessonContent.Text.Trim(),price, true, false);
                     // Resets the form after handing the lesson to the helper; the price returns to
                     // the default of 2 also set in the XAML.
                     TextBoxMicroLessonName.Text = "";
@@ -201,11 +201,11 @@ namespace MelvoLor.Controls
 
         private bool CheckMicroLessonPrice()
         {
-            var _Price = 0;
+            var price = 0;
             // Fails on empty text and on values beyond Int32, e.g. "3000000000" is all digits yet
             // fails. No sign can be typed, so a passing price is never negative; "0" passes.
-            var aaa = int.TryParse(PriceTextBox.Text, out _Price);
-            if (!aaa)
+            var isPriceValid = int.TryParse(PriceTextBox.Text, out price);
+            if (!isPriceValid)
             {
                 MicroLessonPriceErrorPanel.Visibility = Visibility.Visible;
                 return false;

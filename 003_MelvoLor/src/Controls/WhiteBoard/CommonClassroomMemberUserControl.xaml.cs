@@ -68,11 +68,11 @@ namespace MelvoLor.Controls.WhiteBoard
             // UserNameString.
             if (HoorayClientViewModel.Instance.StudentInfos.ContainsKey(UserNameString))
             {
-                var aa = HoorayClientViewModel.Instance.StudentInfos[UserNameString].Nickname;
+                var nickname = HoorayClientViewModel.Instance.StudentInfos[UserNameString].Nickname;
 
-                if (!string.IsNullOrEmpty(aa))
+                if (!string.IsNullOrEmpty(nickname))
                 {
-                    NicknameTextBlock.Text = aa;
+                    NicknameTextBlock.Text = nickname;
                 }
                 else
                 {
@@ -104,10 +104,10 @@ namespace MelvoLor.Controls.WhiteBoard
             {
                 if (HoorayClientViewModel.Instance.StudentInfos.ContainsKey(UserNameString))
                 {
-                    var aa = HoorayClientViewModel.Instance.StudentInfos[UserNameString].Nickname;
-                    if (!string.IsNullOrEmpty(aa))
+                    var nickname = HoorayClientViewModel.Instance.StudentInfos[UserNameString].Nickname;
+                    if (!string.IsNullOrEmpty(nickname))
                     {
-                        NicknameTextBlock.Text = aa;   
+                        NicknameTextBlock.Text = nickname;   
                     }
                     else
                     {
