@@ -83,7 +83,7 @@ namespace MelvoLor
                     // submit again.
                     GlobalMethods.ShowDialog("感谢您的评价！");
                     //点评课程后需要刷新当前课程对应 "重温界面 与 我的课表界面"  的状态
-                    (HoorayClientViewModel.Instance as HoorayClientViewModel).UpdateStudentLessonList("1", String.Empty);
+                    HoorayClientViewModel.Instance.UpdateStudentLessonList("1", String.Empty);
                     this.Close();
                 }
                 else

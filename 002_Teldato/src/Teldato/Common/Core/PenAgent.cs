@@ -646,7 +646,7 @@ namespace Teldato.Common.Core
             da.Width = penWidth;
             da.Height = penHeight;
             stroke.DrawingAttributes = da;
-            return (Stroke)stroke;
+            return stroke;
         }
 
         //获取圆stroke
@@ -658,7 +658,7 @@ namespace Teldato.Common.Core
             da.Width = penWidth;
             da.Height = penHeight;
             stroke.DrawingAttributes = da;
-            return (Stroke)stroke;
+            return stroke;
         }
 
         //获取正方形的stroke
@@ -670,7 +670,7 @@ namespace Teldato.Common.Core
             da.Width = penWidth;
             da.Height = penHeight;
             stroke.DrawingAttributes = da;
-            return (Stroke)stroke;
+            return stroke;
         }
 
         //获取画笔stroke
@@ -682,7 +682,7 @@ namespace Teldato.Common.Core
             da.Width = penWidth;
             da.Height = penHeight;
             stroke.DrawingAttributes = da;
-            return (Stroke)stroke;
+            return stroke;
         }
 
         //获取矩形stroke
@@ -695,7 +695,7 @@ namespace Teldato.Common.Core
             da.Width = penWidth;
             da.Height = penHeight;
             stroke.DrawingAttributes = da;
-            return (Stroke)stroke;
+            return stroke;
         }
 
         //获取折线的stroke
@@ -707,7 +707,7 @@ namespace Teldato.Common.Core
             da.Width = penWidth;
             da.Height = penHeight;
             stroke.DrawingAttributes = da;
-            return (Stroke)stroke;
+            return stroke;
         }
 
         //释放在鼠标按下之后经过的数据，得到一个合适的stroke

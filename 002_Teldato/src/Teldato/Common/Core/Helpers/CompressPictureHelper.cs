@@ -21,7 +21,7 @@ namespace Teldato.Common.Core.Helpers
                 {
                     ImageCodecInfo jpeg = ImageCodecInfo.GetImageEncoders().First(codec => codec.FormatID == ImageFormat.Jpeg.Guid);
                     EncoderParameters parameters = new EncoderParameters(1);
-                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
+                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, quality);
                     image.Save(target, jpeg, parameters);
                 }
                 return target;
