@@ -1643,8 +1643,8 @@ namespace MelvoLor
                 }
                 if (bShow)
                 {
-                    _penTypeToolbox.Left = Left + 40;
-                    _penTypeToolbox.Top = Top + 200;
+                    _penTypeToolbox.Left = Left + PenTypeToolboxLeft;
+                    _penTypeToolbox.Top = Top + PenTypeToolboxTop;
                     _penTypeToolbox.Owner = this;
                     _penTypeToolbox.Show();
                 }
@@ -1687,7 +1687,7 @@ namespace MelvoLor
                 _vipLessonMemberWindow = new VIPLessonMemberWindow();
                 _vipLessonMemberWindow.Owner = this;
                 _vipLessonMemberWindow.Left = this.Left + this.ActualWidth - 270;
-                _vipLessonMemberWindow.Top = this.Top + 64;
+                _vipLessonMemberWindow.Top = this.Top + VIPMemberStateWindowTop;
                 KeepChildInParentRect(_vipLessonMemberWindow);
                 _vipLessonMemberWindow.Show();
             }
@@ -1703,8 +1703,8 @@ namespace MelvoLor
                 _showGroupMemberWindow = new CommonGroupMemberWindow(CloudLessonWhiteBoard, VipLessonDetail);
             }
             _showGroupMemberWindow.Owner = this;
-            _showGroupMemberWindow.Left = this.Left + this.ActualWidth - 268;
-            _showGroupMemberWindow.Top = this.Top + 58;
+            _showGroupMemberWindow.Left = this.Left + this.ActualWidth - GroupMemberWindowRight;
+            _showGroupMemberWindow.Top = this.Top + GroupMemberWindowTop;
             KeepChildInParentRect(_showGroupMemberWindow);
             _showGroupMemberWindow.Show();
         }

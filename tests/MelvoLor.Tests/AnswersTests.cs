@@ -60,7 +60,7 @@ namespace MelvoLor.Tests
             Model.UpdateVerifyQuestionList("1", "1", 1);
 
             Assert.Equal(2, Model.QuestionListPageCount);
-            Assert.Equal(10, Model.QuestionList.Count);
+            Assert.Equal(Server.StubServer.QuestionPageSize, Model.QuestionList.Count);
             Assert.All(Model.QuestionList, q =>
             {
                 Assert.Equal("数学", q.SubjectName);

@@ -526,7 +526,7 @@ namespace Teldato.Common.Controls
 				InserNewPageMessageSendData newPage = new InserNewPageMessageSendData();
 				newPage.PageNum = Pages.IndexOf(CurrentPage).ToString();
 				newPage.ScreenHeight = ((int)(this.ActualHeight)).ToString();
-				newPage.MsgType = "18";
+				newPage.MsgType = WhiteboardTag.MSG_LESSON_OVER.ToString();
 				newPage.MsgMode = "uicmdmode";
 				newPage.XmppUserName = this.OperatorUsername;
 				newPage.ScreenWidth = ((int)(this.ActualWidth)).ToString();

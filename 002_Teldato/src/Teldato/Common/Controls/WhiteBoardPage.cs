@@ -914,7 +914,7 @@ namespace Teldato.Common.Controls
                     _theDrawingStroke.StylusPoints.Add(new StylusPoint(ptCurrent.X, ptCurrent.Y));
                     if (ShouldSendMessage())
                     {
-                        SendMouseMessage(ptCurrent, 2);
+                        SendMouseMessage(ptCurrent, WhiteboardTag.MSG_TOUCHMOVE);
                     }
                 }
             }
@@ -959,7 +959,7 @@ namespace Teldato.Common.Controls
                 }
                 if (ShouldSendMessage())
                 {
-                    SendMouseMessage(ptCurrent, 3);
+                    SendMouseMessage(ptCurrent, WhiteboardTag.MSG_TOUCHUP);
                     ReleaseMouseCapture();
                 }
             }
@@ -999,7 +999,7 @@ namespace Teldato.Common.Controls
                     _theDrawingStroke.StylusPoints.Add(new StylusPoint(ptCurrent.X, ptCurrent.Y));
                     if (ShouldSendMessage())
                     {
-                        SendMouseMessage(ptCurrent, 2);
+                        SendMouseMessage(ptCurrent, WhiteboardTag.MSG_TOUCHMOVE);
                     }
                 }
             }
@@ -1018,7 +1018,7 @@ namespace Teldato.Common.Controls
                 }
                 if (ShouldSendMessage())
                 {
-                    SendMouseMessage(ptCurrent, 3);
+                    SendMouseMessage(ptCurrent, WhiteboardTag.MSG_TOUCHUP);
                     ReleaseMouseCapture();
                 }
             }
@@ -1043,9 +1043,9 @@ namespace Teldato.Common.Controls
         {
             if (ShouldSendMessage())
             {
-                // Only move messages (type 2) are thinned. Down (MSG_TOUCHDOWN) and up (3) are
-                // always sent.
-                if ((msgtype == 2)
+                // Only move messages (MSG_TOUCHMOVE) are thinned. Down (MSG_TOUCHDOWN) and up
+                // (MSG_TOUCHUP) are always sent.
+                if ((msgtype == WhiteboardTag.MSG_TOUCHMOVE)
                     && (Math.Abs(ptCurrent.X - _lastPositionX) < Owner.MinimumHorizontalDragDistance)
                     && (Math.Abs(ptCurrent.Y - _lastPositionY) < Owner.MinimumVerticalDragDistance))
                 {
@@ -1305,7 +1305,7 @@ namespace Teldato.Common.Controls
                 // Page 0 is sent because the document pages are inserted starting at index 0.
                 sendMessageData.PageNum = "0";
                 sendMessageData.ScreenHeight = ((int)Owner.ActualHeight).ToString();
-                sendMessageData.MsgType = 17.ToString();
+                sendMessageData.MsgType = WhiteboardTag.MSG_UPLOAD_OFFICE.ToString();
                 sendMessageData.MsgMode = "uicmdmode";
                 sendMessageData.PptFileRrl = fileUrl;
                 sendMessageData.Source = fileDetails.Source;
@@ -1324,7 +1324,7 @@ namespace Teldato.Common.Controls
                 // PageNum and PageMoveIndex both carry the target page's index.
                 sendMessageData.PageNum = Owner.Pages.IndexOf(targetPage).ToString();
                 sendMessageData.ScreenHeight = ((int)Owner.ActualHeight).ToString();
-                sendMessageData.MsgType = 16.ToString();
+                sendMessageData.MsgType = WhiteboardTag.MSG_VIEWPAGER_MOVE.ToString();
                 sendMessageData.MsgMode = "uicmdmode";
                 sendMessageData.PageMoveIndex = Owner.Pages.IndexOf(targetPage).ToString();
                 sendMessageData.XmppUserName = Owner.OperatorUsername;
@@ -1342,7 +1342,7 @@ namespace Teldato.Common.Controls
                 // CreateNewPage inserted it.
                 sendMessageData.PageNum = (Owner.Pages.IndexOf(this) + 1).ToString();
                 sendMessageData.ScreenHeight = ((int)Owner.ActualHeight).ToString();
-                sendMessageData.MsgType = 10.ToString();
+                sendMessageData.MsgType = WhiteboardTag.MSG_INSERT_NEW_PAGE.ToString();
                 sendMessageData.MsgMode = "uicmdmode";
                 sendMessageData.XmppUserName = Owner.OperatorUsername;
                 sendMessageData.ScreenWidth = ((int)Owner.ActualWidth).ToString();
