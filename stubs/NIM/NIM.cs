@@ -1,4 +1,4 @@
-// Stand-in for the NIM instant-messaging SDK (C# wrapper, namespaces NIM and NIM.Plugin): plain
+// Stand-in for the NIM instant-messaging SDK (C# wrapper, namespace NIM with its class Plugin): plain
 // in-process replacement of the IM service. It has the types and members the program and the
 // robots call, and nothing else.
 //
