@@ -1307,7 +1307,7 @@ namespace Teldato.Common.Controls
                 sendMessageData.ScreenHeight = ((int)Owner.ActualHeight).ToString();
                 sendMessageData.MsgType = WhiteboardTag.MSG_UPLOAD_OFFICE.ToString();
                 sendMessageData.MsgMode = "uicmdmode";
-                sendMessageData.PptFileRrl = fileUrl;
+                sendMessageData.PptFileUrl = fileUrl;
                 sendMessageData.Source = fileDetails.Source;
                 sendMessageData.TotalNum = fileDetails.TotalPageNumber.ToString();
                 sendMessageData.XmppUserName = Owner.OperatorUsername;

@@ -23,7 +23,7 @@ namespace Teldato.Common.Core.Types
         [JsonProperty(PropertyName = WhiteboardTag.WHITEBOARDWIDTH)]
         public double ScreenWidth { set; get; }
         /// <summary>
-        /// Binds to pptfileurl, the same key the send type writes from PptFileRrl.
+        /// Binds to pptfileurl, the same key the send type writes from PptFileUrl.
         /// </summary>
         [JsonProperty(PropertyName = WhiteboardTag.UICMD_PPT_FILE_URI)]
         public string PptFileUrl { set; get; }

@@ -16,12 +16,8 @@ namespace Teldato.Common.Core.Types
         public string XmppUserName { set; get; }
         [JsonProperty(PropertyName = WhiteboardTag.WHITEBOARDWIDTH)]
         public string ScreenWidth { set; get; }
-        /// <summary>
-        /// The C# name differs from the receive type's PptFileUrl, but both bind to the key
-        /// pptfileurl, so only the key matters on the wire.
-        /// </summary>
         [JsonProperty(PropertyName = WhiteboardTag.UICMD_PPT_FILE_URI)]
-        public string PptFileRrl { set; get; }
+        public string PptFileUrl { set; get; }
         /// <summary>
         /// Parsed as int on receipt.
         /// </summary>
