@@ -1451,11 +1451,10 @@ namespace Teldato.Common.Controls
                 case MouseSelectType.ShapeFillCircle:
                     return GetCircleStroke(points, true);
                 case MouseSelectType.ShapeFillRectangle:
+                case MouseSelectType.FillShapes:
                     return GetRectangleStroke(points, true);
                 case MouseSelectType.ShapeFillSquare:
                     return GetSquareStroke(points, true);
-                case MouseSelectType.FillShapes:
-                    return GetRectangleStroke(points, true);
                 default:
                     return null;
             }
