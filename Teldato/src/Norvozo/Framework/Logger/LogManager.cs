@@ -182,17 +182,10 @@ namespace Norvozo.Framework.Logger
         {
             while (isRunning)
             {
-                while (isRunning)
+                while (isRunning && lstLog.Count > 0)
                 {
                     LogInfo info;
-                    lock (lstLog)
-                    {
-                        if (lstLog.Count == 0)
-                        {
-                            break;
-                        }
-                        info = lstLog.Dequeue();
-                    }
+                    lock (lstLog) info = lstLog.Dequeue();
                     try
                     {
                         if (info.log != null)
