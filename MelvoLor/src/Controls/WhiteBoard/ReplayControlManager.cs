@@ -115,6 +115,9 @@ namespace MelvoLor.Controls.WhiteBoard
                 {
                 }
             }
+            // The new worker replays the whole log up to the clock, so the pages are reset first,
+            // as DragTo does, rather than drawing what the board already shows a second time.
+            this._parent.InitPages();
             this._dragThread = new Thread(new ThreadStart(() =>
             {
                 this.NormalPostMessage();
