@@ -17,19 +17,19 @@ namespace MelvoLor.Controls
         public static readonly DependencyProperty PictureSizeProperty =
             DependencyProperty.RegisterAttached("PictureSize", typeof (MicroVideoViewType),
                 typeof (MicroLessonItemImageSize), 
-                new PropertyMetadata(MicroVideoViewType.Small, OnPictureSizeChanged));
+                new FrameworkPropertyMetadata(MicroVideoViewType.Small, FrameworkPropertyMetadataOptions.Inherits, OnPictureSizeChanged));
 
         /// <summary>
         /// 图片改变的时候会自动触发的方法
         /// </summary>
-        private static void OnPictureSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        internal static void OnPictureSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             MicroLessonListBoxItem tmpItem = d as MicroLessonListBoxItem;
             if (tmpItem != null)
             {
-                // This needs the DataContext already set. If the size is applied before the data
-                // arrives, the call does nothing, and the later DataContext handler loads only the
-                // small image.
+                // The size is set on the list and inherited by its items. This needs the
+                // DataContext already set; an item whose data arrives later applies its size from
+                // its DataContext handler.
                 MicroLessonsInfo temp = tmpItem.DataContext as MicroLessonsInfo;
                 if (temp != null)
                 {

@@ -240,6 +240,12 @@ namespace MelvoLor.Controls
                             MicroLessonConfigs.VideoSmallViewWidth, MicroLessonConfigs.VideoSmallViewHeight,
                             Stretch.UniformToFill).Source;
                 }
+                // A bigger size chosen before the data arrived is applied now.
+                MicroVideoViewType size = MicroLessonItemImageSize.GetPictureSize(this);
+                if (size != MicroVideoViewType.Small)
+                {
+                    MicroLessonItemImageSize.OnPictureSizeChanged(this, new DependencyPropertyChangedEventArgs(MicroLessonItemImageSize.PictureSizeProperty, MicroVideoViewType.Small, size));
+                }
             }
         }
     }
