@@ -1186,7 +1186,9 @@ namespace MelvoLor
                 if (VipLessonDetail != null && VipLessonDetail.GetChatroomId() != null)
                 {
                     TimeSpan recordLength = DateTime.Now - StartRecordDateTime;
-                    (Newtonsoft.Json.JsonConvert.DeserializeObject(json) as Newtonsoft.Json.Linq.JObject)?.Add("time", VideoTimeLength + recordLength);
+                    var timedMessage = Newtonsoft.Json.JsonConvert.DeserializeObject(json) as Newtonsoft.Json.Linq.JObject;
+                    timedMessage?.Add("time", VideoTimeLength + recordLength);
+                    json = timedMessage?.ToString(Newtonsoft.Json.Formatting.None) ?? json;
                 }
                 if (ChatRoomList.Count != 0)
                 {
@@ -1198,7 +1200,9 @@ namespace MelvoLor
                 if (VipLessonDetail != null && VipLessonDetail.GetChatroomId() != null)
                 {
                     TimeSpan recordLength = DateTime.Now - StartRecordDateTime;
-                    (Newtonsoft.Json.JsonConvert.DeserializeObject(json) as Newtonsoft.Json.Linq.JObject)?.Add("time", VideoTimeLength + recordLength);
+                    var timedMessage = Newtonsoft.Json.JsonConvert.DeserializeObject(json) as Newtonsoft.Json.Linq.JObject;
+                    timedMessage?.Add("time", VideoTimeLength + recordLength);
+                    json = timedMessage?.ToString(Newtonsoft.Json.Formatting.None) ?? json;
                 }
                 if (ChatRoomList.Count != 0)
                 {
