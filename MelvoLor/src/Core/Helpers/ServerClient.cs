@@ -75,7 +75,7 @@ namespace MelvoLor.Core.Helpers
             {
                 GlobalMethods.LogError("ServerClient", ex);
                 Console.WriteLine(ex.Message);
-                return;
+                throw;
             }
             
 
