@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Net;
+using System.IO;
 
 namespace MelvoLor.Core.Helpers
 {
@@ -15,6 +16,9 @@ namespace MelvoLor.Core.Helpers
         private int _tempLength  = 0;
 
         const int HeaderLength = 4;
+
+        //单条消息长度的上限
+        const int MaxMessageLength = 16 * 1024 * 1024;
 
         public string[] GetActualString(byte[] input, int length)
         {
@@ -54,6 +58,10 @@ namespace MelvoLor.Core.Helpers
                 //如果验证ok
                 //检查头四个字节的值,判断实际字符总长度
                 var messageLength = GetMessageLength(input);
+
+                //超过上限的长度不再缓存，抛出异常由调用方断开连接
+                if (messageLength > MaxMessageLength)
+                    throw new InvalidDataException("消息长度超出上限：" + messageLength);
 
                 //获得本次实际字符数组
                 var workinput = new byte[input.Length - HeaderLength];
