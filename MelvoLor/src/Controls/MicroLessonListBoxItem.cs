@@ -224,7 +224,13 @@ namespace MelvoLor.Controls
                 VideoUrl = tmp.VideoUrl;
                 PlayTimes = tmp.ViewNumbers;
                 // 设置图片
-                if (string.IsNullOrEmpty(tmp.VideoSmallImage))
+                // A bigger size chosen before the data arrived is applied now, with its own image.
+                MicroVideoViewType size = MicroLessonItemImageSize.GetPictureSize(this);
+                if (size != MicroVideoViewType.Small)
+                {
+                    MicroLessonItemImageSize.OnPictureSizeChanged(this, new DependencyPropertyChangedEventArgs(MicroLessonItemImageSize.PictureSizeProperty, MicroVideoViewType.Small, size));
+                }
+                else if (string.IsNullOrEmpty(tmp.VideoSmallImage))
                 {
                     // An empty small image path shows the packaged placeholder image instead of a
                     // remote request.
@@ -239,12 +245,6 @@ namespace MelvoLor.Controls
                         RenbeVelExchange.Instance.GetImage(tmp.VideoSmallImage,
                             MicroLessonConfigs.VideoSmallViewWidth, MicroLessonConfigs.VideoSmallViewHeight,
                             Stretch.UniformToFill).Source;
-                }
-                // A bigger size chosen before the data arrived is applied now.
-                MicroVideoViewType size = MicroLessonItemImageSize.GetPictureSize(this);
-                if (size != MicroVideoViewType.Small)
-                {
-                    MicroLessonItemImageSize.OnPictureSizeChanged(this, new DependencyPropertyChangedEventArgs(MicroLessonItemImageSize.PictureSizeProperty, MicroVideoViewType.Small, size));
                 }
             }
         }
